@@ -262,7 +262,8 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 			{
 				AddDisplayPathAttributeForTierTwo(attributeBuilder, Alias.Name);
 
-				var hasGroups = ActiveConfiguration.BuildTierTwoSettingsForSource(SourceIdInfo, instrumentViewModel, attributeBuilder);
+				ActiveConfiguration.BuildTierTwoSettingsForSource(SourceIdInfo, attributeBuilder, DeviceCapabilities, this, channelViewModel);
+				var hasGroups = !ActiveConfiguration.OperationMode.CurrentValue.IsIdle();
 
 				if (hasGroups)
 					AddGroupsSeparatorForTierTwo(attributeBuilder);

@@ -101,6 +101,8 @@ namespace NationalInstruments.InstrumentFramework.Fgen
 
 		public string DurationList => "Duration List";
 
+		public string EventsConfiguration => "Events Configuration";
+
 		public string DutyCycle => "Duty Cycle";
 
 		public string FgenOutputMode => "Fgen Output Mode";
@@ -138,6 +140,8 @@ namespace NationalInstruments.InstrumentFramework.Fgen
 		public string Phase => "Phase";
 
 		public string RepeatCount => "Repeat Count";
+
+		public string SampleRate => "Sample Rate";
 
 		public string SweepScale => "Sweep Scale";
 

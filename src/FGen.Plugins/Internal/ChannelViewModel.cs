@@ -185,10 +185,10 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         private readonly IDictionary<FGenOutputMode, WaveformConfigurationViewModel> _waveformViewModelForFGenOutputMode;
         private static readonly IReadOnlyDictionary<GenerationStatus, string> _resourceKeyForGenerationStatus = new Dictionary<GenerationStatus, string>
                                                                                                                 {
-                                                                                                                    {Fgen.Internal.GenerationStatus.Generating, "GeneratingIconStyle"},
-                                                                                                                    {Fgen.Internal.GenerationStatus.NotGenerating, "NotGeneratingIconStyle"},
-                                                                                                                    {Fgen.Internal.GenerationStatus.WaitingForTrigger, "WaitingForTriggerIconStyle"},
-                                                                                                                    {Fgen.Internal.GenerationStatus.Unknown, "UnknownGenerationStatusIconStyle"},
+                                                                                                                    {Fgen.GenerationStatus.Generating, "GeneratingIconStyle"},
+                                                                                                                    {Fgen.GenerationStatus.NotGenerating, "NotGeneratingIconStyle"},
+                                                                                                                    {Fgen.GenerationStatus.WaitingForTrigger, "WaitingForTriggerIconStyle"},
+                                                                                                                    {Fgen.GenerationStatus.Unknown, "UnknownGenerationStatusIconStyle"},
                                                                                                                 };
         private IPlotViewModel _plotViewModel;
         private ListControlViewModel _listModeControlViewModel;

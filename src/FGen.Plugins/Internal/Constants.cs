@@ -9,6 +9,8 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
     {
         public const string ChannelSettingsTierTwoWindowIdentifier = "ChannelSettingsIdentifier";
 
+        public const bool IsFGenEndOfSequenceEventExportSupported = true;
+
         public static IUnits FrequencyUnitsConstant => UnitsFactory.CreateMetricUnits(Units.Hertz, new List<MetricPrefix>
                                                                                                    {
                                                                                                        MetricPrefix.None,

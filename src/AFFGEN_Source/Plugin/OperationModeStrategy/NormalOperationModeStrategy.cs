@@ -112,7 +112,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
         public void BuildTierOneSettingsForSource(SourceIdentificationInformation sourceIdInfo, ISettingsPanelViewModelAttributeBuilder builder, StandardWaveformConfiguration standardWaveformConfiguration, ChannelViewModel channelViewModel)
         {
-            if (standardWaveformConfiguration.Function.CurrentValue != FGenStandardWaveform.DC)
+            if (standardWaveformConfiguration.Function.CurrentValue != Function.DCVoltage)
             {
                 using (builder.AddRow())
                 {
@@ -124,7 +124,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
         public void BuildTierTwoSettingsForSource(SourceIdentificationInformation sourceIdInfo, ITierTwoViewModelAttributeBuilder builder, StandardWaveformConfiguration standardWaveformConfiguration, ChannelViewModel channelViewModel)
         {
-            if (standardWaveformConfiguration.Function.CurrentValue != FGenStandardWaveform.DC)
+            if (standardWaveformConfiguration.Function.CurrentValue != Function.DCVoltage)
             {
                 builder.AddItem(
                     Frequency.CreateDoubleViewModelAttribute(builder.AttributeUpdater, builder.Parent, Strings.Frequency, NationalInstruments.Controls.NumericTextBoxInteractionModes.NumericIncrementAndScroll));
@@ -136,7 +136,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         {
             var tierOneAttributes = new List<IAttributeDisplayInformation>();
 
-            if (waveformConfiguration.Function.CurrentValue != FGenStandardWaveform.DC)
+            if (waveformConfiguration.Function.CurrentValue != Function.DCVoltage)
             {
                 tierOneAttributes.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(
                     Frequency.FormattedValueWithUnits, Strings.Frequency, channel));

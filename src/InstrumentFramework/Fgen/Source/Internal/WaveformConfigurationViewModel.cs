@@ -18,7 +18,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
         public WaveformConfigurationViewModel(Channel channel, InstrumentViewModel instrumentViewModel)
         {
-            FilePathViewModel = new FilePathViewModel(instrumentViewModel, channel.ActiveConfiguration.WaveformFilePath, channel.ActiveConfiguration.SupportedFileExtensions, WaveformFileType.Waveform);
+            FilePathViewModel = new FilePathViewModel(instrumentViewModel, channel.ActiveConfiguration.WaveformFilePath, channel.ActiveConfiguration.SupportedFileExtensions);
             _channel = channel;
             _instrumentViewModel = instrumentViewModel;
         }

@@ -99,6 +99,30 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
             return string.IsNullOrEmpty(fileToLoadFullPath);
         }
 
+        /// <summary>
+        /// Gets the waveform file type from the extension of a file path.
+        /// </summary>
+        /// <param name="fileToLoadFullPath">Filepath to the file to check.</param>
+        /// <returns>CSV for .csv and .txt files, Binary for .bin files, None otherwise.</returns>
+        public static WaveformFileType GetWaveformFileType(string fileToLoadFullPath)
+        {
+            if (IsFilePathEmpty(fileToLoadFullPath))
+            {
+                return WaveformFileType.None;
+            }
+
+            switch (System.IO.Path.GetExtension(fileToLoadFullPath).ToLowerInvariant())
+            {
+                case ".csv":
+                case ".txt":
+                    return WaveformFileType.CSV;
+                case ".bin":
+                    return WaveformFileType.Binary;
+                default:
+                    return WaveformFileType.None;
+            }
+        }
+
 
         /// <summary>
         /// Parse samples from file contents and convert them to doubles.

@@ -15,5 +15,15 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         {
             return !attribute.IsContentValid || !attribute.IsPathValid;
         }
+
+        /// <summary>
+        /// Gets the waveform file type from the extension of the file path.
+        /// </summary>
+        /// <param name="attribute">This file attribute.</param>
+        /// <returns>The <see cref="WaveformFileType"/> of the file.</returns>
+        public static WaveformFileType GetWaveformFileType(this IFilePathAttribute attribute)
+        {
+            return FileParsingHelper.GetWaveformFileType(attribute.CurrentValue);
+        }
     }
 }

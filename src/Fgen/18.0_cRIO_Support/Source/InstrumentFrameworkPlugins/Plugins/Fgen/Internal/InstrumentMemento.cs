@@ -14,8 +14,8 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
     {
         private static readonly IDictionary<FGenOutputMode, string> _uIStringForFGenOutputMode = new Dictionary<FGenOutputMode, string>
         {
-            { FGenOutputMode.StandardWaveform, NationalInstruments.InstrumentFramework.Fgen.Resources.Strings.StandardWaveform },
-            { FGenOutputMode.ArbitraryWaveform, NationalInstruments.InstrumentFramework.Fgen.Resources.Strings.ArbitraryWaveform }
+            { Fgen.FGenOutputMode.StandardWaveform, NationalInstruments.InstrumentFramework.Fgen.Resources.Strings.StandardWaveform },
+            { Fgen.FGenOutputMode.ArbitraryWaveform, NationalInstruments.InstrumentFramework.Fgen.Resources.Strings.ArbitraryWaveform }
         };
 
         public const Function DefaultChannelFunctionType = Function.Sine;
@@ -35,7 +35,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
             IQueryService instrumentServices)
             : base(
                 NationalInstruments.InstrumentFramework.Fgen.Resources.Strings.WaveformGenerator,
-                MonitorMode.Enabled,
+                InstrumentFramework.MonitorMode.Enabled,
                 channelQueueManager, 
                 new EmptyDisplaySettings(), 
                 new DebugConfiguration(), 

@@ -621,7 +621,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         {
             double[] sampleValues;
 
-            if (outputParameters.ArbEngineMode == ArbEngineMode.Single)
+            if (outputParameters.ArbEngineMode == ArbEngineMode.Independent)
             {
                 sampleValues = FileParsingHelper.GetValuesFromFileForArbitraryWaveformMode(WaveformFilePath.FileName, WaveformFilePath.CurrentValue);
             }
