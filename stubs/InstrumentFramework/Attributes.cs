@@ -292,7 +292,7 @@ namespace NationalInstruments.InstrumentFramework
         protected override string FormatValue(bool value) => value ? _trueString : _falseString;
     }
 
-    /// <summary>A number held within a range; a coercible one clamps what it is given into the range.</summary>
+    /// <summary>A number with a range; a coercible one is brought into its range when the range is updated.</summary>
     public abstract class NumericAttribute<T> : Attribute<T>, INumericAttribute<T> where T : IComparable<T>
     {
         protected NumericAttribute(AttributeAccessBehavior accessBehavior, UpdateBehavior updateBehavior, IHelpSource helpSource, T minimum, T maximum, T value, IUnits units, bool coercible)
@@ -301,7 +301,6 @@ namespace NationalInstruments.InstrumentFramework
             Range = new Range<T>(minimum, maximum);
             Units = units;
             Coercible = coercible;
-            CurrentValue = value;
         }
 
         protected NumericAttribute(NumericAttribute<T> other) : base(other)
@@ -322,24 +321,17 @@ namespace NationalInstruments.InstrumentFramework
 
         public string FormattedValueWithUnits => CurrentValueAsString;
 
+        /// <summary>Sets the range; a coercible attribute brings its value into it.</summary>
         public void UpdateRange(T minimum, T maximum, IUnits units)
         {
             Range = new Range<T>(minimum, maximum);
             Units = units ?? Units;
-            CurrentValue = CurrentValue;
+            if (Coercible)
+                CurrentValue = CurrentValue.CompareTo(minimum) < 0 ? minimum : CurrentValue.CompareTo(maximum) > 0 ? maximum : CurrentValue;
         }
 
         public void UpdateIntervalBasedOnCurrentValue()
         {
-        }
-
-        protected override T CoerceValue(T value)
-        {
-            if (!Coercible || Range == null)
-                return value;
-            if (value.CompareTo(Range.Minimum) < 0)
-                return Range.Minimum;
-            return value.CompareTo(Range.Maximum) > 0 ? Range.Maximum : value;
         }
 
         protected override void DeepCopyAttribute(Attribute<T> other)

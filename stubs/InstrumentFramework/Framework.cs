@@ -258,9 +258,23 @@ namespace NationalInstruments.InstrumentFramework.DataCapture
 
 namespace NationalInstruments.Composition
 {
+    using NationalInstruments.Core;
+
     public interface ICompositionHost
     {
         T GetSharedExportedValue<T>();
+    }
+
+    /// <summary>The host's shared services for a host with no UI thread: activities run at once.</summary>
+    public sealed class CompositionHost : ICompositionHost, IScheduledActivityManager
+    {
+        public T GetSharedExportedValue<T>() => (T)(object)this;
+
+        public Task RunUIActivityIfNecessaryAsync(string name, Action action)
+        {
+            action();
+            return Task.CompletedTask;
+        }
     }
 }
 

@@ -104,7 +104,7 @@ namespace NationalInstruments.InstrumentFramework
         {
             DeviceManager = deviceManager;
             DriverFactory = driverFactory;
-            Host = host;
+            Host = host ?? new CompositionHost();
         }
 
         public IDeviceManager DeviceManager { get; }

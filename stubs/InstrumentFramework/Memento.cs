@@ -90,7 +90,8 @@ namespace NationalInstruments.InstrumentFramework
             foreach (var specification in specifications)
             {
                 var index = _channels.Count;
-                var channel = CreateChannel(string.Format(ChannelNameFormat, index), string.Format(ChannelAliasFormat, index), index, this, specification);
+                var alias = string.Format(ChannelAliasFormat, specification.Source.GetDeviceNameFromChannelSource(), specification.Source.GetChannelNameFromChannelSource());
+                var channel = CreateChannel(string.Format(ChannelNameFormat, index), alias, index, this, specification);
                 _channels.Add(channel);
                 added.Add(channel);
             }
