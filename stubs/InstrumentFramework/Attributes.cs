@@ -84,7 +84,6 @@ namespace NationalInstruments.InstrumentFramework
         void RemoveAccessModifier(AttributeAccessModifier modifier);
         void MarkDirty();
         void ModifyUpdateBehavior(UpdateBehavior updateBehavior);
-        void CopyFrom(IAttribute other);
     }
 
     /// <summary>What the configuration lexicon reads and writes of an attribute.</summary>
@@ -149,7 +148,6 @@ namespace NationalInstruments.InstrumentFramework
         IRange Range { get; }
         IUnits Units { get; }
         string DisplayName { get; }
-        DoubleValueFormatter Formatter { get; }
         void UpdateRangeAndValue(double[] value, double minimum, double maximum, IUnits units);
         new IDoubleArrayAttribute Duplicate();
     }
@@ -235,8 +233,6 @@ namespace NationalInstruments.InstrumentFramework
             get => CurrentValue;
             set => CurrentValue = (T)value;
         }
-
-        public override void CopyFrom(IAttribute other) => DeepCopyAttribute((Attribute<T>)other);
 
         protected virtual T CoerceValue(T value) => value;
 
@@ -457,7 +453,6 @@ namespace NationalInstruments.InstrumentFramework
             : base(accessBehavior, updateBehavior, helpSource, value)
         {
             Range = new Range<double>(minimum, maximum);
-            Formatter = formatter;
             Units = formatter?.Units;
             DisplayName = displayName;
         }
@@ -465,7 +460,6 @@ namespace NationalInstruments.InstrumentFramework
         private DoubleArrayAttribute(DoubleArrayAttribute other) : base(other)
         {
             Range = other.Range;
-            Formatter = other.Formatter;
             Units = other.Units;
             DisplayName = other.DisplayName;
         }
@@ -475,8 +469,6 @@ namespace NationalInstruments.InstrumentFramework
         public IUnits Units { get; private set; }
 
         public string DisplayName { get; }
-
-        public DoubleValueFormatter Formatter { get; }
 
         public void UpdateRangeAndValue(double[] value, double minimum, double maximum, IUnits units)
         {
@@ -551,8 +543,6 @@ namespace NationalInstruments.InstrumentFramework.Internal
         public void MarkDirty() => Changed = true;
 
         public void ModifyUpdateBehavior(UpdateBehavior updateBehavior) => UpdateBehavior = updateBehavior;
-
-        public abstract void CopyFrom(IAttribute other);
 
         protected void CopyState(Attribute other)
         {

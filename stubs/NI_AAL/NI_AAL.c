@@ -54,22 +54,21 @@ static double next_phase(double phaseDeg, double f, int n)
     return (deg >= 360.0) ? 0.0 : deg;
 }
 
-static int check_args(int n, const void *buf)
+/* phase is the periodic functions' phase pointer; the others pass their buffer again. */
+static int check_args(int n, const void *buf, const void *phase)
 {
     if (n <= 0)
         return AAL_STUB_ERR_SAMPLE_COUNT;
-    if (buf == NULL)
+    if (buf == NULL || phase == NULL)
         return AAL_STUB_ERR_NULL_POINTER;
     return 0;
 }
 
 AAL_EXPORT int SineWave(int n, double amp, double f, double *phase, double *x)
 {
-    int err = check_args(n, x);
+    int err = check_args(n, x, phase);
     if (err)
         return err;
-    if (phase == NULL)
-        return AAL_STUB_ERR_NULL_POINTER;
 
     double p = *phase;
     for (int i = 0; i < n; i++)
@@ -80,11 +79,9 @@ AAL_EXPORT int SineWave(int n, double amp, double f, double *phase, double *x)
 
 AAL_EXPORT int SquareWave(int n, double amp, double f, double *phase, double duty, double *x)
 {
-    int err = check_args(n, x);
+    int err = check_args(n, x, phase);
     if (err)
         return err;
-    if (phase == NULL)
-        return AAL_STUB_ERR_NULL_POINTER;
 
     double p = *phase;
     double high = duty / 100.0; /* fraction of each cycle at +amp */
@@ -96,11 +93,9 @@ AAL_EXPORT int SquareWave(int n, double amp, double f, double *phase, double dut
 
 AAL_EXPORT int TriangleWave(int n, double amp, double f, double *phase, double *x)
 {
-    int err = check_args(n, x);
+    int err = check_args(n, x, phase);
     if (err)
         return err;
-    if (phase == NULL)
-        return AAL_STUB_ERR_NULL_POINTER;
 
     double p = *phase;
     for (int i = 0; i < n; i++) {
@@ -120,7 +115,7 @@ AAL_EXPORT int TriangleWave(int n, double amp, double f, double *phase, double *
 
 AAL_EXPORT int Ramp(int n, double first, double last, double *rampvals)
 {
-    int err = check_args(n, rampvals);
+    int err = check_args(n, rampvals, rampvals);
     if (err)
         return err;
 
@@ -149,7 +144,7 @@ static uint64_t splitmix64(uint64_t *state)
 AAL_EXPORT int WhiteNoise(int n, double amp, int seed, double *noise)
 {
     static uint64_t callCounter = 0;
-    int err = check_args(n, noise);
+    int err = check_args(n, noise, noise);
     if (err)
         return err;
 

@@ -27,7 +27,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
             if (supportedSizeRange.Minimum == supportedSizeRange.Maximum && parsedValues.Length != supportedSizeRange.Minimum)
             {
                 throw new InvalidWaveformFileException(string.Format(Strings.LoadWaveformErrorDescription, fileToLoad)
-                    + string.Format(Strings.FileFixedSampleSizeError, (int)supportedSizeRange.Minimum), FileErrorType.InvalidContents);
+                    + string.Format(Strings.FileFixedSampleSizeError, (int)supportedSizeRange.Minimum, parsedValues.Length), FileErrorType.InvalidContents);
             }
             if (parsedValues.Length < supportedSizeRange.Minimum || parsedValues.Length > supportedSizeRange.Maximum)
             {
