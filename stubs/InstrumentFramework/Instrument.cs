@@ -203,10 +203,13 @@ namespace NationalInstruments.InstrumentFramework
         {
         }
 
-        /// <summary>Runs the action, then sends what it changed to the device: the immediate attributes while running, else the configuration.</summary>
+        /// <summary>
+        /// Runs the action, then sends what it changed to the device: the immediate attributes while running, else the configuration
+        /// (a change of monitor mode or debug status makes the operations change the instrument's monitor mode).
+        /// </summary>
         public void UpdateHardwareWithAction(IUpdateAction action)
         {
-            var attributes = Memento.CollectAttributes().ToList();
+            var attributes = Memento.CollectAttributes().Concat(new IAttribute[] { Memento.MonitorMode, Memento.DebugStatus }).ToList();
             var before = attributes.Select(attribute => attribute.CurrentValueAsString).ToList();
             action.Execute();
             var changed = attributes.Where((attribute, index) => attribute.CurrentValueAsString != before[index] || attribute.Changed).ToList();
