@@ -444,6 +444,12 @@ namespace NationalInstruments.InstrumentFramework
 
         protected override bool ValueEquals(T[] a, T[] b) => a == b || (a != null && b != null && a.SequenceEqual(b));
 
+        protected override void DeepCopyAttribute(Attribute<T[]> other)
+        {
+            base.DeepCopyAttribute(other);
+            CurrentValue = other.CurrentValue?.ToArray();
+        }
+
         protected override string FormatValue(T[] value) => value == null ? string.Empty : string.Join(", ", value);
     }
 
