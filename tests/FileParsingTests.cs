@@ -87,17 +87,6 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
         }
 
         [Fact]
-        public void ListModeFileGivesFrequenciesAndDurations()
-        {
-            var path = Write("list.csv", Lines("Frequency,Duration", "1000,0.1", "2000,0.2"));
-
-            FileParsingHelper.GetValuesFromFileForListMode("list.csv", path, out var frequencies, out var durations);
-
-            Assert.Equal(new[] { 1000.0, 2000.0 }, frequencies);
-            Assert.Equal(new[] { 0.1, 0.2 }, durations);
-        }
-
-        [Fact]
         public void UserDefinedFileOfTheWrongFixedSizeIsInvalidContents()
         {
             // A device that takes exactly 8 samples (FileFixedSampleSizeError takes both sizes: a FormatException before d437ea1).

@@ -136,13 +136,25 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.All(list.DurationValues, duration => Assert.Equal(20.0, duration, 9)); // the longest step
         }
 
-        // Job 5. Enters at ListOperationModeStrategy.Configure (WPF-bound above it; pasting and the file dialog are UI).
+        // Job 5. The lists come from the file the dialog answers (the dialog itself is UI), then enter at
+        // ListOperationModeStrategy.Configure (WPF-bound above it).
         [Fact]
-        public void ListReachesTheDevice()
+        public void ListFromAFileReachesTheDevice()
         {
+            var path = Path.Combine(_directory, "list.csv");
+            File.WriteAllLines(path, new[] { "Frequency,Duration", "1000,0.1", "2000,0.2", "5000,0.3" });
             var list = new ListOperationModeStrategy();
-            list.FrequencyList.CurrentValue = new[] { 1e3, 2e3, 5e3 };
-            list.DurationList.CurrentValue = new[] { 0.1, 0.2, 0.3 };
+            DialogUtilities.BrowseForFileHandler = (title, directory, filters, extension) => path;
+            try
+            {
+                Assert.Equal(string.Format(Resources.Strings.ListLengthError, 3, 2),
+                    Assert.Throws<InstrumentFrameworkException>(() => list.ImportDataFromFile(maximumListLength: 2)).Message);
+                list.ImportDataFromFile(maximumListLength: 1000);
+            }
+            finally
+            {
+                DialogUtilities.BrowseForFileHandler = null;
+            }
 
             list.Configure(_source, _device.Driver, _device.Capabilities, _configuration);
 
