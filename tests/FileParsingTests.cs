@@ -89,7 +89,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
         [Fact]
         public void UserDefinedFileOfTheWrongFixedSizeIsInvalidContents()
         {
-            // A device that takes exactly 8 samples (FileFixedSampleSizeError takes both sizes: a FormatException before d437ea1).
+            // A device that takes exactly 8 samples (FileFixedSampleSizeError is formatted with both sizes).
             var path = Write("four.csv", Lines("1", "2", "3", "4"));
 
             var error = Assert.Throws<InvalidWaveformFileException>(() => FileParsingHelper.GetValuesFromFileForUserDefinedFunction("four.csv", path, new Range<double>(8, 8)));
