@@ -323,6 +323,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.Equal(new[] { "Dev1/0", "Dev1/1" }, attributes.Where(attribute => attribute.Name == FrameworkStrings.Name).Select(attribute => attribute.Source));
             Assert.Contains(attributes, attribute => (attribute.Name, attribute.Value, attribute.Source) == (FrameworkStrings.FileName, file, "Dev1/1"));
             Assert.Contains(attributes, attribute => attribute.Name == Strings.Gain && attribute.Source == "Dev1/0" && attribute.Value.StartsWith("2"));
+            Assert.Contains(attributes, attribute => (attribute.Name, attribute.Value, attribute.Source) == (Strings.OutputImpedance, "50 Ω", "Dev1/0"));
         }
 
         // TestStandIntegrationOperations.CanExportSessionToTestStand: the host's refusal, debug control, list and idle channels.

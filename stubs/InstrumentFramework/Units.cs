@@ -87,7 +87,7 @@ namespace NationalInstruments.InstrumentFramework
             }
 
             var scaled = value / Math.Pow(10, (int)prefix);
-            var text = scaled.ToString("G" + Math.Max(Digits, 1), culture);
+            var text = scaled.ToString(Digits > 0 ? "G" + Digits : "G", culture);
             return UnitsFormat.Append(text, Units, prefix);
         }
     }
