@@ -265,7 +265,7 @@ namespace NationalInstruments.InstrumentFramework
         public virtual IStringAttribute Duplicate() => new StringAttribute(this);
     }
 
-    internal sealed class BooleanAttribute : Attribute<bool>, IBooleanAttribute
+    internal sealed class BooleanAttribute : Attribute<bool>, IBooleanAttribute, IEnumViewModelAttributeFactory
     {
         private readonly string _trueString;
         private readonly string _falseString;
@@ -284,6 +284,9 @@ namespace NationalInstruments.InstrumentFramework
         }
 
         public IBooleanAttribute Duplicate() => new BooleanAttribute(this);
+
+        public IEnumerable<KeyValuePair<object, string>> ValuePairs
+            => new[] { new KeyValuePair<object, string>(false, _falseString), new KeyValuePair<object, string>(true, _trueString) };
 
         protected override string FormatValue(bool value) => value ? _trueString : _falseString;
     }
@@ -401,6 +404,9 @@ namespace NationalInstruments.InstrumentFramework
         public IReadOnlyDictionary<T, IEnumValueInformation> SupportedEnumValueInformationPairs => _pairs;
 
         public IEnumerable<T> Values => _pairs.Keys;
+
+        public IEnumerable<KeyValuePair<object, string>> ValuePairs
+            => _pairs.Where(pair => pair.Value.Enabled).Select(pair => new KeyValuePair<object, string>(pair.Key, pair.Value.ValueAsString));
 
         public void UpdateSupportedEnumValuePairsAndValue(IDictionary<T, string> valuePairs, T value)
         {

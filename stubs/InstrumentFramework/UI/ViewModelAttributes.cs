@@ -22,6 +22,9 @@ namespace NationalInstruments.InstrumentFramework
     {
         EnumControlType ControlType { get; }
         object CurrentValue { get; set; }
+
+        // The values the control offers, each with the string it shows.
+        IEnumerable<KeyValuePair<object, string>> Values { get; }
     }
 
     public interface IBooleanViewModelAttribute : IViewModelAttribute
@@ -35,7 +38,10 @@ namespace NationalInstruments.InstrumentFramework
     }
 
     // Implemented by the enum attributes the plug-in casts to make their view model attributes.
-    public interface IEnumViewModelAttributeFactory { }
+    public interface IEnumViewModelAttributeFactory
+    {
+        IEnumerable<KeyValuePair<object, string>> ValuePairs { get; }
+    }
 
     // Implemented by the integer attributes the plug-in casts to make their view model attributes.
     public interface IIntegerViewModelAttributeFactory { }
@@ -86,7 +92,7 @@ namespace NationalInstruments.InstrumentFramework
         public IEnumerable<IViewModelAttributeActionList> CreateViewModelAttributeActionLists()
         {
             var attributeActionList = AttributeActionListFactory.CreateViewModelAttributeActionList(NotifyPropertyChanged);
-            attributeActionList.AddMany(Attribute, "CurrentValue", nameof(IsReadOnly));
+            attributeActionList.AddMany(Attribute, "CurrentValue", nameof(IsReadOnly), "Values");
             return new[] { attributeActionList };
         }
 
@@ -122,6 +128,8 @@ namespace NationalInstruments.InstrumentFramework
             get => Attribute.Value;
             set => SetValue(value);
         }
+
+        public IEnumerable<KeyValuePair<object, string>> Values => ((IEnumViewModelAttributeFactory)Attribute).ValuePairs;
 
         protected override IUpdateAction CreateUpdateAction(object value)
             => _createUpdateAction?.Invoke(value, null) ?? base.CreateUpdateAction(value);
