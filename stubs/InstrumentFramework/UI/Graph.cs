@@ -20,7 +20,7 @@ namespace NationalInstruments.Controls
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender, OnSourceChanged));
 
         public static readonly DependencyProperty VerticalRangeProperty = DependencyProperty.Register(nameof(VerticalRange), typeof(IRange), typeof(Graph),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender | FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
         public Graph()
         {
@@ -82,7 +82,25 @@ namespace NationalInstruments.Controls
             }
         }
 
-        // Redraws when the waveforms are replaced or a plot is shown or hidden.
+        // Fits the vertical range to the lowest and highest sample of the shown plots; a flat line gets a range around its value.
+        private void FitVerticalRange()
+        {
+            var plots = Plots?.OfType<IPlotViewModel>().ToList();
+            var samples = DataSource?.OfType<AnalogWaveform<double>>()
+                .Where((waveform, index) => plots == null || index >= plots.Count || plots[index].Visibility == Visibility.Visible)
+                .SelectMany(waveform => waveform.GetRawData()).ToList();
+            if (samples == null || samples.Count == 0)
+                return;
+            double minimum = samples.Min(), maximum = samples.Max();
+            if (minimum == maximum)
+            {
+                minimum -= 1.0;
+                maximum += 1.0;
+            }
+            SetCurrentValue(VerticalRangeProperty, new Range<double>(minimum, maximum));
+        }
+
+        // Refits and redraws when the waveforms are replaced or a plot is shown or hidden.
         private static void OnSourceChanged(DependencyObject element, DependencyPropertyChangedEventArgs e)
         {
             var graph = (Graph)element;
@@ -94,8 +112,13 @@ namespace NationalInstruments.Controls
                 plot.PropertyChanged -= graph.Redraw;
             foreach (var plot in (e.NewValue as IEnumerable)?.OfType<INotifyPropertyChanged>() ?? Enumerable.Empty<INotifyPropertyChanged>())
                 plot.PropertyChanged += graph.Redraw;
+            graph.FitVerticalRange();
         }
 
-        private void Redraw(object sender, EventArgs e) => InvalidateVisual();
+        private void Redraw(object sender, EventArgs e)
+        {
+            FitVerticalRange();
+            InvalidateVisual();
+        }
     }
 }
