@@ -1,6 +1,7 @@
 // Stand-in for NI's graph control: draws each waveform of its data source as a line over the vertical range.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
@@ -53,14 +54,10 @@ namespace NationalInstruments.Controls
             if (DataSource == null || range == null || range.Maximum <= range.Minimum)
                 return;
 
-            var plots = Plots?.OfType<IPlotViewModel>().ToList();
-            var index = 0;
-            foreach (AnalogWaveform<double> waveform in DataSource)
+            foreach (var (waveform, plot) in ShownWaveforms())
             {
-                var plot = plots != null && index < plots.Count ? plots[index] : null;
-                index++;
                 var samples = waveform.GetRawData();
-                if (samples.Length < 2 || (plot != null && plot.Visibility != Visibility.Visible))
+                if (samples.Length < 2)
                     continue;
 
                 var renderer = (plot as PlotViewModel)?.PlotRenderer;
@@ -82,14 +79,22 @@ namespace NationalInstruments.Controls
             }
         }
 
+        // Each waveform with its plot (if any), leaving out those whose plot is hidden.
+        private IEnumerable<(AnalogWaveform<double> Waveform, IPlotViewModel Plot)> ShownWaveforms()
+        {
+            var plots = Plots?.OfType<IPlotViewModel>().ToList();
+            return DataSource.OfType<AnalogWaveform<double>>()
+                .Select((waveform, index) => (waveform, plots != null && index < plots.Count ? plots[index] : null))
+                .Where(pair => pair.Item2 == null || pair.Item2.Visibility == Visibility.Visible);
+        }
+
         // Fits the vertical range to the lowest and highest sample of the shown plots; a flat line gets a range around its value.
         private void FitVerticalRange()
         {
-            var plots = Plots?.OfType<IPlotViewModel>().ToList();
-            var samples = DataSource?.OfType<AnalogWaveform<double>>()
-                .Where((waveform, index) => plots == null || index >= plots.Count || plots[index].Visibility == Visibility.Visible)
-                .SelectMany(waveform => waveform.GetRawData()).ToList();
-            if (samples == null || samples.Count == 0)
+            if (DataSource == null)
+                return;
+            var samples = ShownWaveforms().SelectMany(shown => shown.Waveform.GetRawData()).ToList();
+            if (samples.Count == 0)
                 return;
             double minimum = samples.Min(), maximum = samples.Max();
             if (minimum == maximum)
