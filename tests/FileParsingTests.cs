@@ -34,6 +34,10 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
 
             Assert.Equal(new[] { 0.5, -0.5, 0.25 }, Parse(contents, column: 1));
             Assert.Equal(new[] { 0.0, 1.0, 2.0 }, Parse(contents, column: 0));
+            foreach (var newLine in new[] { "\n", "\r\n", "\r" }) // a file's line endings need not be the host's
+            {
+                Assert.Equal(new[] { 0.5, -0.5, 0.25 }, Parse(contents.Replace(NewLine, newLine), column: 1));
+            }
         }
 
         [Fact]

@@ -146,6 +146,11 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         {
             foreach (Channel channel in channels)
             {
+                if (_channelViewModelAttributeActionListLookup.TryGetValue(channel, out var registeredList))
+                {
+                    _instrumentViewModel.RemoveAttributeActionList(registeredList);
+                }
+
                 var attributeNotificationList = CollectAttributeNotificationList(channel);
                 _channelViewModelAttributeActionListLookup[channel] = attributeNotificationList;
                 _instrumentViewModel.AddAttributeActionList(attributeNotificationList);

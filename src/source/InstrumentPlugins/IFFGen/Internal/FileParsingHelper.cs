@@ -165,7 +165,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         /// <returns>Array of strings in invariant culture format corresponding to the doubles in the csv; otherwise, null for invalid fileContents.</returns>
         public static string[] ParseSamplesFromFile(string fileContents, int columnToRetrieve, IEnumerable<string> customDelimiters = null, bool supportsRowMajorFormat = true)
         {
-            var rawLineContents = fileContents.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            var rawLineContents = fileContents.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries);
             var delimiters = new[] { CultureInfo.CurrentCulture.TextInfo.ListSeparator };
             if (customDelimiters != null)
             {
