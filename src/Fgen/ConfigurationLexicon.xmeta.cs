@@ -85,89 +85,89 @@ namespace NationalInstruments.InstrumentFramework.Fgen
 
 		private const string WaveformFileTypeKey = "Waveform File Type";
 
-		public string Amplitude => "Amplitude";
+		public string Amplitude => AmplitudeKey;
 
-		public string AnalogFilterEnabled => "Analog Filter Enabled";
+		public string AnalogFilterEnabled => AnalogFilterEnabledKey;
 
-		public string ArbEngineMode => "Arb Engine Mode";
+		public string ArbEngineMode => ArbEngineModeKey;
 
-		public string ArbitraryWaveformConfiguration => "Arbitrary Waveform Configuration";
+		public string ArbitraryWaveformConfiguration => ArbitraryWaveformConfigurationKey;
 
-		public string ByteOrder => "Byte Order";
+		public string ByteOrder => ByteOrderKey;
 
-		public string DigitalFilterEnabled => "Digital Filter Enabled";
+		public string DigitalFilterEnabled => DigitalFilterEnabledKey;
 
-		public string DiscreteAmplitude => "Discrete Amplitude";
+		public string DiscreteAmplitude => DiscreteAmplitudeKey;
 
-		public string DurationList => "Duration List";
+		public string DurationList => DurationListKey;
 
 		public string EventsConfiguration => "Events Configuration";
 
-		public string DutyCycle => "Duty Cycle";
+		public string DutyCycle => DutyCycleKey;
 
-		public string FgenOutputMode => "Fgen Output Mode";
+		public string FgenOutputMode => FgenOutputModeKey;
 
-		public string Filename => "Filename";
+		public string Filename => FileNameKey;
 
-		public string FilenamePath => "Filename Path";
+		public string FilenamePath => FileNamePathKey;
 
-		public string Frequency => "Frequency";
+		public string Frequency => FrequencyKey;
 
-		public string FrequencyList => "Frequency List";
+		public string FrequencyList => FrequencyListKey;
 
-		public string Function => "Function";
+		public string Function => FunctionKey;
 
-		public string FunctionConfiguration => "Function Configuration";
+		public string FunctionConfiguration => FunctionConfigurationKey;
 
-		public string Gain => "Gain";
+		public string Gain => GainKey;
 
-		public override string InstrumentCategory => "Function Generation";
+		public override string InstrumentCategory => InstrumentCategoryKey;
 
-		public string LoadImpedance => "Load Impedance";
+		public string LoadImpedance => LoadImpedanceKey;
 
-		public string LoadImpedanceMode => "Load Impedance Mode";
+		public string LoadImpedanceMode => LoadImpedanceModeKey;
 
-		public string Offset => "Offset";
+		public string Offset => OffsetKey;
 
-		public string OperatingMode => "Operating Mode";
+		public string OperatingMode => OperatingModeKey;
 
-		public string OtherChannelAlias => "Other Channel Alias";
+		public string OtherChannelAlias => OtherChannelAliasKey;
 
-		public string OutputEnabled => "Output Enabled";
+		public string OutputEnabled => OutputEnabledKey;
 
-		public string OutputImpedance => "Output Impedance";
+		public string OutputImpedance => OutputImpedanceKey;
 
-		public string Phase => "Phase";
+		public string Phase => PhaseKey;
 
-		public string RepeatCount => "Repeat Count";
+		public string RepeatCount => RepeatCountKey;
 
 		public string SampleRate => "Sample Rate";
 
-		public string SweepScale => "Sweep Scale";
+		public string SweepScale => SweepScaleKey;
 
-		public string SweepDuration => "Sweep Duration";
+		public string SweepDuration => SweepDurationKey;
 
-		public string SweepStartFrequency => "Sweep Start Frequency";
+		public string SweepStartFrequency => SweepStartFrequencyKey;
 
-		public string SweepSteps => "Sweep Steps";
+		public string SweepSteps => SweepStepsKey;
 
-		public string SweepStopFrequency => "Sweep Stop Frequency";
+		public string SweepStopFrequency => SweepStopFrequencyKey;
 
-		public string TerminalConfiguration => "Terminal Configuration";
+		public string TerminalConfiguration => TerminalConfigurationKey;
 
-		public string TriggerConfiguration => "Trigger Configuration";
+		public string TriggerConfiguration => TriggerConfigurationKey;
 
-		public string TriggerMode => "Trigger Mode";
+		public string TriggerMode => TriggerModeKey;
 
-		public string TriggerSource => "Trigger Source";
+		public string TriggerSource => TriggerSourceKey;
 
-		public string TriggerType => "Trigger Type";
+		public string TriggerType => TriggerTypeKey;
 
-		public string Voltage => "Voltage";
+		public string Voltage => VoltageKey;
 
-		public string WaveformDataType => "Waveform Data Type";
+		public string WaveformDataType => WaveformDataTypeKey;
 
-		public string WaveformFileType => "Waveform File Type";
+		public string WaveformFileType => WaveformFileTypeKey;
 
 		public override string GetFunction(JContainer container)
 		{

@@ -3,7 +3,7 @@ using NationalInstruments.InstrumentFramework.Plugins;
 
 namespace NationalInstruments.InstrumentFramework.Fgen
 {
-	[ExportInstrumentFactory("NationalInstruments.InstrumentFramework.Fgen", typeof(Resources.Strings), "WaveformGenerator", "WaveformGeneratorDescription", "AnalogOutput", typeof(Resources.NineGridImages), "resources/ninegridimages/fgen_16x16.xml", "resources/ninegridimages/fgen_255x100.xml", false, true, 0.144, PanelPresentation.Default, ExpansionSupportType.PerHardware, true, true)]
+	[ExportInstrumentFactory(UnlocalizedInstrumentName, typeof(Resources.Strings), "WaveformGenerator", "WaveformGeneratorDescription", "AnalogOutput", typeof(Resources.NineGridImages), "resources/ninegridimages/fgen_16x16.xml", "resources/ninegridimages/fgen_255x100.xml", false, true, RelativeImportance, PanelPresentation.Default, ExpansionSupportType.PerHardware, true, true)]
 	public sealed class InstrumentFactory : IInstrumentFactory
 	{
 		public const string UnlocalizedInstrumentName = "NationalInstruments.InstrumentFramework.Fgen";

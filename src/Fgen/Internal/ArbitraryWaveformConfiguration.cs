@@ -149,7 +149,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         {
             var isIdle = OperationMode.CurrentValue.IsIdle();
             var headerRowLayout = isIdle ? CustomSettingsPanelRowLayoutInformation.IdleChannelHeaderRowLayoutInformation : CustomSettingsPanelRowLayoutInformation.ChannelHeaderRowLayoutInformation;
-            var channelHeaderInfo = SettingsPanelGroupTierTwoInformationFactory.CreateSettingsPanelTierTwoInformation("ChannelSettingsIdentifier", channelViewModel.Name, new HelpSource("ChannelSettings"));
+            var channelHeaderInfo = SettingsPanelGroupTierTwoInformationFactory.CreateSettingsPanelTierTwoInformation(Constants.ChannelSettingsTierTwoWindowIdentifier, channelViewModel.Name, new HelpSource("ChannelSettings"));
 
             using (var firstRow = builder.AddRow(headerRowLayout, channelHeaderInfo))
             {
@@ -437,7 +437,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
         private IDoubleAttribute CreateGainAttribute()
         {
-            var gainValueFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.GainUnitsConstant, 5, MetricValueFormat.AlwaysShown);
+            var gainValueFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.GainUnitsConstant, Constants.NumberOfDigitsForInputAttributes, MetricValueFormat.AlwaysShown);
 
             return AttributeFactory.CreateDoubleCoercibleAttribute(
                 AttributeAccessBehavior.MonitorModeReadOnly,
@@ -450,7 +450,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         }
         private IDoubleAttribute CreateOffsetAttribute()
         {
-            var offsetValueFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.OffsetUnitsConstant, 5, MetricValueFormat.AlwaysShown);
+            var offsetValueFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.OffsetUnitsConstant, Constants.NumberOfDigitsForInputAttributes, MetricValueFormat.AlwaysShown);
             var integrationIntervalPercentageForDefaultChannelValue = DoubleAttribute.GetPercentageIntervalForValue(DefaultGain);
 
             return AttributeFactory.CreateDoubleCoercibleAttribute(
@@ -466,7 +466,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
         private IDoubleAttribute CreateSampleRateAttribute()
         {
-            var frequencyValueFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.FrequencyUnitsConstant, 5, MetricValueFormat.AlwaysShown);
+            var frequencyValueFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.FrequencyUnitsConstant, Constants.NumberOfDigitsForInputAttributes, MetricValueFormat.AlwaysShown);
 
             return AttributeFactory.CreateDoubleCoercibleAttribute(
                 AttributeAccessBehavior.MonitorModeReadOnly,
@@ -720,7 +720,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         private double[] GenerateWaveformPreviewForNormalMode(Channel channel)
         {
             var samples = GetSamplesForWaveformPreview(channel);
-            var numberOfSamples = samples.Length > MaximumNumberOfSamplesForWaveformPreview ? MaximumNumberOfSamplesForWaveformPreview : samples.Length;
+            var numberOfSamples = samples.Length > Constants.MaximumSamplesInWaveformPreview ? Constants.MaximumSamplesInWaveformPreview : samples.Length;
             var scaledSamples = new double[numberOfSamples];
 
             Array.Copy(samples, scaledSamples, numberOfSamples);
@@ -802,7 +802,6 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         private const double DefaultGain = 1.00;
         private const double DefaultSampleRate = 1e6;
         private const int DefaultNumberOfSamples = 32;
-        private const int MaximumNumberOfSamplesForWaveformPreview = 50000;
         #endregion Constants
     }
 }

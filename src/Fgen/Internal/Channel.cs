@@ -48,7 +48,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 			CustomLoadImpedance = CreateCustomLoadImpedanceAttribute();
 			AnalogFilterEnabled = CreateAnalogFilterEnabledAttribute();
 			DigitalFilterEnabled = CreateDigitalFilterEnabledAttribute();
-			var indexValue = (parameters.ChannelIndex) + 6;
+			var indexValue = parameters.ChannelIndex + Constants.StartingPlotColorOffset;
 
 			PlotColor.CurrentValue = Controls.PlotColors.GetPlotColorStringForIndex(indexValue);
 			_displayColor = AttributeFactory.CreateStringAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.DoNotCoerceNewValue,
@@ -391,7 +391,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
 			var isInDualEngineMode = ArbEngineMode.CurrentValue == Fgen.ArbEngineMode.Dual;
 
-			if (StringExtensions.GetChannelNameFromChannelSource(Source.CurrentValue) != "0")
+			if (StringExtensions.GetChannelNameFromChannelSource(Source.CurrentValue) != Constants.FirstChannelNumberInDualModeDevices)
 			{
 				foreach (var attribute in CollectDualChannelAttributes())
 				{
@@ -660,7 +660,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 					MetricPrefix.Milli,
 					MetricPrefix.Kilo,
 					MetricPrefix.Mega
-				}), significantDigits: 5, suppressTrailingZerosForFixedPoint: false, metricValueFormat: MetricValueFormat.FourDigitNoGaps);
+				}), significantDigits: Constants.NumberOfDigitsForInputAttributes, suppressTrailingZerosForFixedPoint: false, metricValueFormat: MetricValueFormat.FourDigitNoGaps);
 
 			var attribute = AttributeFactory.CreateDoubleAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.CoerceInitialValueOrNewValue,
 				new HelpSource("Fgen.Channel.CustomLoadImpedance"), 1e-13, 1e100, 50.0, customImpedanceValueFormatter);

@@ -112,7 +112,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
             foreach (Channel channel in instrumentMemento.Channels)
             {
                 if (channel.ArbEngineMode.CurrentValue == ArbEngineMode.Independent
-                    || channel.Source.CurrentValue.GetChannelNameFromChannelSource() == "0")
+                    || channel.Source.CurrentValue.GetChannelNameFromChannelSource() == Constants.FirstChannelNumberInDualModeDevices)
                 {
                     channel.TriggerConfiguration.SendSoftwareTrigger.MarkAvailable();
                 }
@@ -273,9 +273,9 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
             foreach (var dualChannelSet in dualSetChannels)
             {
                 var firstChannel = dualChannelSet.Single(channel =>
-                    channel.Source.CurrentValue.GetChannelNameFromChannelSource() == "0");
+                    channel.Source.CurrentValue.GetChannelNameFromChannelSource() == Constants.FirstChannelNumberInDualModeDevices);
                 var secondChannel = dualChannelSet.Single(channel =>
-                    channel.Source.CurrentValue.GetChannelNameFromChannelSource() != "0");
+                    channel.Source.CurrentValue.GetChannelNameFromChannelSource() != Constants.FirstChannelNumberInDualModeDevices);
 
                 var firstChannelAttributes = firstChannel.CollectDualChannelAttributes().ToList();
                 var secondChannelAttributes = secondChannel.CollectDualChannelAttributes().ToList();

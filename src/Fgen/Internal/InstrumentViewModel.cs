@@ -67,7 +67,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
         public override string UnlocalizedInstrumentName
         {
-            get { return "NationalInstruments.InstrumentFramework.Fgen"; }
+            get { return InstrumentFactory.UnlocalizedInstrumentName; }
         }
 
         public override InstrumentNotificationPresentationType InstrumentNotificationPresentationType
@@ -202,7 +202,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
             return new Dictionary<string,InstrumentPanelsTierTwoHostInformation>
             {
                 {
-                    "ChannelSettingsIdentifier",
+                    Constants.ChannelSettingsTierTwoWindowIdentifier,
                     new InstrumentPanelsTierTwoHostInformation(CreateTierTwoListItemsForChannels(), InstrumentPanelsTierTwoMode.Document, tierTwoWindowTitle, null, -2, -2, null)
                 }
             };

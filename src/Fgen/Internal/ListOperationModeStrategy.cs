@@ -209,7 +209,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         #region Attribute Creation
         private static IDoubleArrayAttribute CreateFrequencyListAttribute()
         {
-            var doubleValueFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.FrequencyUnitsConstant, 5, MetricValueFormat.CiaPrefix);
+            var doubleValueFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.FrequencyUnitsConstant, Constants.NumberOfDigitsForInputAttributes, MetricValueFormat.CiaPrefix);
 
             var frequencyListAttribute = AttributeFactory.CreateDoubleArrayAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Never, new HelpSource("Fgen.ListOperationModeStrategy.FrequencyList"),
                                                                                  double.MinValue, double.MaxValue, GetDefaultValuesForFrequencyList(), doubleValueFormatter, Fgen.Resources.Strings.Frequency);
@@ -220,7 +220,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         private static IDoubleArrayAttribute CreateDurationListAttribute()
         {
 
-            var doubleValueFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.DurationUnitsConstant, 5, false, MetricValueFormat.CiaPrefix);
+            var doubleValueFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.DurationUnitsConstant, Constants.NumberOfDigitsForInputAttributes, false, MetricValueFormat.CiaPrefix);
 
             var durationListAttribute = AttributeFactory.CreateDoubleArrayAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Never, new HelpSource("Fgen.ListOperationModeStrategy.DurationList"),
                                                                                 double.MinValue, double.MaxValue, GetDefaultValuesForDurationList(), doubleValueFormatter, Fgen.Resources.Strings.Duration);

@@ -236,7 +236,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
                 ? CustomSettingsPanelRowLayoutInformation.IdleChannelHeaderRowLayoutInformation
                 : CustomSettingsPanelRowLayoutInformation.ChannelHeaderRowLayoutInformation;
             ISettingsPanelGroupTierTwoInformation tierTwo =
-                SettingsPanelGroupTierTwoInformationFactory.CreateSettingsPanelTierTwoInformation("ChannelSettingsIdentifier", channelViewModel.Name, new HelpSource("ChannelSettings"));
+                SettingsPanelGroupTierTwoInformationFactory.CreateSettingsPanelTierTwoInformation(Constants.ChannelSettingsTierTwoWindowIdentifier, channelViewModel.Name, new HelpSource("ChannelSettings"));
             using (builder.AddRow(header, tierTwo))
             {
                 channel.AddChannelNameToTier1SettingsPanel(builder);
@@ -588,7 +588,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
         private IDoubleAttribute CreateDutyCycleValueAttribute()
         {
-            var dutyCycleFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.DutyCycleUnitsConstant, 5, false);
+            var dutyCycleFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.DutyCycleUnitsConstant, Constants.NumberOfDigitsForInputAttributes, false);
             var dutyCycle = AttributeFactory.CreateDoubleCoercibleAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Immediate, new HelpSource("Fgen.SquareFunctionConfiguration.DutyCycleValue"), 0.0, 100.0, 50.0, dutyCycleFormatter);
             dutyCycle.Label = Strings.DutyCycle;
             return dutyCycle;
@@ -610,13 +610,13 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
         private IDoubleAttribute CreateAmplitudeAttribute()
         {
-            var amplitudeFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.AmplitudeUnitsConstant, 5, MetricValueFormat.ScaledUnits);
-            return AttributeFactory.CreateDoubleCoercibleAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Immediate, new HelpSource("Fgen.Channel.Amplitude"), double.NegativeInfinity, double.PositiveInfinity, 1.0, amplitudeFormatter);
+            var amplitudeFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.AmplitudeUnitsConstant, Constants.NumberOfDigitsForInputAttributes, MetricValueFormat.ScaledUnits);
+            return AttributeFactory.CreateDoubleCoercibleAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Immediate, new HelpSource("Fgen.Channel.Amplitude"), double.NegativeInfinity, double.PositiveInfinity, DefaultAmplitude, amplitudeFormatter);
         }
 
         private IDoubleAttribute CreateOffsetAttribute()
         {
-            var offsetFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.OffsetUnitsConstant, 5, MetricValueFormat.ScaledUnits);
+            var offsetFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.OffsetUnitsConstant, Constants.NumberOfDigitsForInputAttributes, MetricValueFormat.ScaledUnits);
             double stablePercentage = DoubleAttribute.GetPercentageIntervalForValue(1.0);
             return AttributeFactory.CreateDoubleCoercibleAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Immediate, new HelpSource("Fgen.Channel.Offset"), 0, 0, 0, stablePercentage, offsetFormatter);
         }

@@ -154,13 +154,13 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
 		private IDoubleAttribute CreateFrequencyAttribute(string helpIdentifier, double defaultValue)
 		{
-			var freqValueFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.FrequencyUnitsConstant, 5, MetricValueFormat.SIPrefixName);
+			var freqValueFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.FrequencyUnitsConstant, Constants.NumberOfDigitsForInputAttributes, MetricValueFormat.SIPrefixName);
 			return AttributeFactory.CreateDoubleCoercibleAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Initialization, new HelpSource(helpIdentifier), double.NegativeInfinity, double.PositiveInfinity, defaultValue, freqValueFormatter);
 		}
 
 		private IDoubleAttribute CreateDurationAttribute()
 		{
-			var durationFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.DurationUnitsConstant, 5, MetricValueFormat.SIPrefixName);
+			var durationFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.DurationUnitsConstant, Constants.NumberOfDigitsForInputAttributes, MetricValueFormat.SIPrefixName);
 			return AttributeFactory.CreateDoubleCoercibleAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Initialization, new HelpSource("Fgen.SweepOperationModeStrategy.SweepDuration"), double.NegativeInfinity, double.PositiveInfinity, DefaultSweepDurationInSeconds, durationFormatter);
 		}
 

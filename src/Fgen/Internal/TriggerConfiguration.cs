@@ -93,7 +93,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
                 if (Type.CurrentValue == TriggerType.DigitalEdge)
                 {
-                    if (!(source.Equals("none", StringComparison.InvariantCultureIgnoreCase)))
+                    if (!(source.Equals(Constants.TriggerSourceStringForNone, StringComparison.InvariantCultureIgnoreCase)))
                     {
                         var allowedSourcesDictionary = Source.SupportedEnumValueInformationPairs;
                         if (!(allowedSourcesDictionary.ContainsKey(source)))
@@ -239,7 +239,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
                 UpdateBehavior.Writable,
                 new HelpSource("Fgen.TriggerConfiguration.Mode"),
                 _uIStringForTriggerMode,
-                TriggerMode.Continuous);
+                DefaultTriggerMode);
         }
 
         private IEnumAttribute<string> CreateTriggerSourceAttribute(SourceIdentificationInformation sourceIdInfo, IDeviceCapabilities deviceCapabilities)

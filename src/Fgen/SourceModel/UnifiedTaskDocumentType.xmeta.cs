@@ -5,7 +5,7 @@ using NationalInstruments.SourceModel.Envoys;
 
 namespace NationalInstruments.InstrumentFramework.Fgen.SourceModel
 {
-	[ExportDocumentAndFileType("NationalInstruments.InstrumentFramework.Fgen.SourceModel.UnifiedTaskDocumentType", typeof(Resources.Strings), "WaveformGenerator", typeof(Resources.Strings), "FgenDefaultFileName", typeof(Document.Resources.Strings), "FileExtensionName", "WaveformGenerator", ".sfp", null, false, "{1}", 0.144, "", true, true, "openDocument {0}", "pack://application:,,,/NationalInstruments.InstrumentFramework.Fgen.Plugin;component/resources/images/fgen_16x16.png", "pack://application:,,,/NationalInstruments.InstrumentFramework.Fgen.Plugin;component/resources/images/fgen_32x32.png", "", true, UserAddableState.NoRestrictions, true, true, "pack://application:,,,/NationalInstruments.InstrumentFramework.Fgen.Plugin;component/resources/images/fgen_16x16.png", "pack://application:,,,/NationalInstruments.InstrumentFramework.Fgen.Plugin;component/resources/images/fgen_32x32.png", false, false, CodeReadiness.Release, null, CodeReadiness.Release, true, false)]
+	[ExportDocumentAndFileType(ModelIdentifier, typeof(Resources.Strings), NameResourceKey, typeof(Resources.Strings), FileNameResourceKey, typeof(Document.Resources.Strings), "FileExtensionName", "WaveformGenerator", ".sfp", null, false, "{1}", 0.144, "", true, true, "openDocument {0}", SmallImageUri, LargeImageUri, "", true, UserAddableState.NoRestrictions, true, true, SmallImageUri, LargeImageUri, false, false, CodeReadiness.Release, null, CodeReadiness.Release, true, false)]
 	public sealed class UnifiedTaskDocumentType : BaseUnifiedTaskDocumentType
 	{
 		public const string ModelIdentifier = "NationalInstruments.InstrumentFramework.Fgen.SourceModel.UnifiedTaskDocumentType";

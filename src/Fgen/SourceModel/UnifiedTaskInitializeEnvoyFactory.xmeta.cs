@@ -4,7 +4,7 @@ using NationalInstruments.SourceModel.Envoys;
 namespace NationalInstruments.InstrumentFramework.Fgen.SourceModel
 {
 	[ExportEnvoyServiceFactory(typeof(IInitializeEnvoy))]
-	[BindsToModelDefinitionType("NationalInstruments.InstrumentFramework.Fgen.SourceModel.UnifiedTaskDocumentType")]
+	[BindsToModelDefinitionType(UnifiedTaskDocumentType.ModelIdentifier)]
 	public sealed class UnifiedTaskInitializeEnvoyFactory : BaseUnifiedTaskInitializeEnvoyFactory
 	{
 	}

@@ -6,7 +6,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.SourceModel
 {
 	[ProvidedInterface(typeof(IProjectItemProvideContextMenuItems))]
 	[ExportEnvoyServiceFactory(typeof(IProjectItemInfo))]
-	[BindsToModelDefinitionType("NationalInstruments.InstrumentFramework.Fgen.SourceModel.UnifiedTaskDocumentType")]
+	[BindsToModelDefinitionType(UnifiedTaskDocumentType.ModelIdentifier)]
 	public sealed class UnifiedTaskProjectItemInfoFactory : BaseUnifiedTaskProjectItemInfoFactory
 	{
 	}
