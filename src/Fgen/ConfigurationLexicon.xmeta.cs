@@ -171,12 +171,12 @@ namespace NationalInstruments.InstrumentFramework.Fgen
 
 		public override string GetFunction(JContainer container)
 		{
-			JToken jToken = ((JToken)container)[(object)Function];
-			if ((object)jToken == null)
+			JToken jToken = container[Function];
+			if (jToken == null)
 			{
 				return base.GetFunction(container);
 			}
-			return ((object)jToken).ToString();
+			return jToken.ToString();
 		}
 	}
 }

@@ -9,10 +9,9 @@ namespace NationalInstruments.InstrumentFramework.Fgen
 
 		public static bool IsUnsupportedOperationMode(this OperationMode currentOperationMode)
 		{
-			OperationMode operationMode = currentOperationMode;
-			if (operationMode != OperationMode.Sequence)
+			if (currentOperationMode != OperationMode.Sequence)
 			{
-				return operationMode == OperationMode.Script;
+				return currentOperationMode == OperationMode.Script;
 			}
 			return true;
 		}

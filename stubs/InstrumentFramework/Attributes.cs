@@ -367,7 +367,7 @@ namespace NationalInstruments.InstrumentFramework
             => Formatter?.FormatValueWithUnit(value, null) ?? value.ToString(CultureInfo.CurrentCulture);
     }
 
-    internal sealed class IntegerAttribute : NumericAttribute<long>, IIntegerAttribute, IIntegerViewModelAttributeFactory
+    internal sealed class IntegerAttribute : NumericAttribute<long>, IIntegerAttribute
     {
         public IntegerAttribute(AttributeAccessBehavior accessBehavior, UpdateBehavior updateBehavior, IHelpSource helpSource, IUnits units, long minimum, long maximum, long value)
             : base(accessBehavior, updateBehavior, helpSource, minimum, maximum, value, units, true)

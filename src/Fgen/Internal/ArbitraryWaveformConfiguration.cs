@@ -151,7 +151,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
             var headerRowLayout = isIdle ? CustomSettingsPanelRowLayoutInformation.IdleChannelHeaderRowLayoutInformation : CustomSettingsPanelRowLayoutInformation.ChannelHeaderRowLayoutInformation;
             var channelHeaderInfo = SettingsPanelGroupTierTwoInformationFactory.CreateSettingsPanelTierTwoInformation(Constants.ChannelSettingsTierTwoWindowIdentifier, channelViewModel.Name, new HelpSource("ChannelSettings"));
 
-            using (var firstRow = builder.AddRow(headerRowLayout, channelHeaderInfo))
+            using (builder.AddRow(headerRowLayout, channelHeaderInfo))
             {
                 channel.AddChannelNameToTier1SettingsPanel(builder);
                 builder.AddItem(OperationMode.CreateEnumViewModelAttribute(builder.AttributeUpdater, builder.Parent, string.Empty,
@@ -164,7 +164,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
             var isOutputEnabled = channel.OutputEnabled.CreateBooleanViewModelAttribute(builder.AttributeUpdater, builder.Parent, Strings.Output, BooleanControlType.Button);
 
-            using (var secondRow = builder.AddRow(CustomSettingsPanelRowLayoutInformation.OutputAndGenerationStatusRowLayoutInformation))
+            using (builder.AddRow(CustomSettingsPanelRowLayoutInformation.OutputAndGenerationStatusRowLayoutInformation))
             {
                 builder.AddCustomItem(new CustomVisualFactory(() => channelViewModel.ActiveConfigurationViewModel.FilePathViewForTierOne));
                 builder.AddCustomItem(new CustomVisualFactory(() => channelViewModel.GenerationStatus));
@@ -173,20 +173,20 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
             if (WaveformFileType.CurrentValue == Fgen.WaveformFileType.Binary)
             {
-                using (var thirdRow = builder.AddRow())
+                using (builder.AddRow())
                 {
                     _addViewModelAttributeDelegateForAttribute[WaveformDataType](builder);
                     _addViewModelAttributeDelegateForAttribute[ByteOrder](builder);
                 }
             }
 
-            using (var fourthRow = builder.AddRow())
+            using (builder.AddRow())
             {
                 _addViewModelAttributeDelegateForAttribute[Gain](builder);
                 _addViewModelAttributeDelegateForAttribute[Offset](builder);
             }
 
-            using (var fifthtRow = builder.AddRow())
+            using (builder.AddRow())
             {
                 _addViewModelAttributeDelegateForAttribute[SampleRate](builder);
                 channel.TriggerConfiguration.BuildTierOneSettingsForSource(sourceIdInfo, builder);
@@ -656,11 +656,11 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
             if (Offset.Minimum == Offset.Maximum)
             {
-                ((IAttribute)Offset).MarkReadOnly();
+                Offset.MarkReadOnly();
                 return;
             }
 
-            ((IAttribute)Offset).UpdateReadWriteAccess();
+            Offset.UpdateReadWriteAccess();
         }
 
         private void UpdateOperationModeAttributeForStandaloneMode(SourceIdentificationInformation sourceIdInfo, IDeviceCapabilities deviceCapabilities)
@@ -742,7 +742,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         {
             return channel.ArbEngineMode.CurrentValue != ArbEngineMode.Dual
                 ? SamplesFromFile.CurrentValue
-                : SamplesFromFile.CurrentValue.Where((value, index) => (index % 2) == Convert.ToInt32(((BaseChannel)channel).Source.CurrentValue.GetChannelNameFromChannelSource())).ToArray();
+                : SamplesFromFile.CurrentValue.Where((value, index) => (index % 2) == Convert.ToInt32(channel.Source.CurrentValue.GetChannelNameFromChannelSource())).ToArray();
         }
 
         private IUpdateAction CreateUpdateActionForOperationModeAttribute(object newValueObject, Action completion)

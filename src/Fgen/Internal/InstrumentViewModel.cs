@@ -130,10 +130,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
         public override double GetLargePanelMinimumHeight()
         {
-            double minimumHeight = 0;
-            var documentMemento = InstrumentMemento;
-            
-            return minimumHeight + InstrumentPanels.DocumentBorderThickness + 300;
+            return InstrumentPanels.DocumentBorderThickness + 300;
         }
 
         public override IEnumerable<IAttribute> GetAttributesCausingMinimumHeightChange()

@@ -18,8 +18,8 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
             {
                 new[]
                 {
-                    (IDoubleAttribute)waveformConfiguration.Amplitude,
-                    (IDoubleAttribute)waveformConfiguration.Offset
+                    waveformConfiguration.Amplitude,
+                    waveformConfiguration.Offset
                 },
             };
         }
@@ -28,7 +28,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         {
             return new[]
             {
-                (IDoubleAttribute)waveformConfiguration.Phase
+                waveformConfiguration.Phase
             };
         }
 

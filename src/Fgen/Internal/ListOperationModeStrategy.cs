@@ -211,10 +211,8 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         {
             var doubleValueFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.FrequencyUnitsConstant, Constants.NumberOfDigitsForInputAttributes, MetricValueFormat.CiaPrefix);
 
-            var frequencyListAttribute = AttributeFactory.CreateDoubleArrayAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Never, new HelpSource("Fgen.ListOperationModeStrategy.FrequencyList"),
+            return AttributeFactory.CreateDoubleArrayAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Never, new HelpSource("Fgen.ListOperationModeStrategy.FrequencyList"),
                                                                                  double.MinValue, double.MaxValue, GetDefaultValuesForFrequencyList(), doubleValueFormatter, Fgen.Resources.Strings.Frequency);
-
-            return frequencyListAttribute;
         }
 
         private static IDoubleArrayAttribute CreateDurationListAttribute()
@@ -222,10 +220,8 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
             var doubleValueFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(Constants.DurationUnitsConstant, Constants.NumberOfDigitsForInputAttributes, false, MetricValueFormat.CiaPrefix);
 
-            var durationListAttribute = AttributeFactory.CreateDoubleArrayAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Never, new HelpSource("Fgen.ListOperationModeStrategy.DurationList"),
+            return AttributeFactory.CreateDoubleArrayAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Never, new HelpSource("Fgen.ListOperationModeStrategy.DurationList"),
                                                                                 double.MinValue, double.MaxValue, GetDefaultValuesForDurationList(), doubleValueFormatter, Fgen.Resources.Strings.Duration);
-
-            return durationListAttribute;
         }
 
         #endregion

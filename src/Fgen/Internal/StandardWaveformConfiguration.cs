@@ -596,9 +596,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
         private IEnumAttribute<Function> CreateFunctionAttribute()
         {
-            Dictionary<Function, string> functions = (from function
-                                                      in Enum.GetValues(typeof(Function)).Cast<Function>()
-                                                      select function).ToDictionary(function => function, _ => string.Empty);
+            Dictionary<Function, string> functions = Enum.GetValues(typeof(Function)).Cast<Function>().ToDictionary(function => function, _ => string.Empty);
 
             return AttributeFactory.CreateEnumAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Deferred, new HelpSource("Fgen.Channel.Function"), functions, Fgen.Function.Sine);
         }
@@ -880,13 +878,12 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         private void UpdateAvailableFunctions(SourceIdentificationInformation sourceIdInfo, IDeviceCapabilities deviceCapabilities)
         {
             IEnumerable<Function> supportedFunctions = deviceCapabilities.SupportedFunctionsForSource(sourceIdInfo);
-            IDictionary<Function, IFunctionStrategy> processedFunctions = _strategyForFunction;
             var functionValuePairs = new Dictionary<Function, IEnumValueInformation>();
-            foreach (Function function in processedFunctions.Keys)
+            foreach (Function function in _strategyForFunction.Keys)
             {
                 if (supportedFunctions.Contains(function))
                 {
-                    IFunctionStrategy functionStrategy = processedFunctions[function];
+                    IFunctionStrategy functionStrategy = _strategyForFunction[function];
                     functionValuePairs[function] = new EnumValueInformation
                     {
                         ValueAsString = functionStrategy.LocalizedName,

@@ -54,10 +54,10 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         {
             ConfigurationLexicon fGenLexicon = (ConfigurationLexicon)lexicon;
 
-            fGenLexicon.ExchangeConfiguration(container, fGenLexicon.TriggerMode, (IAttributeExchange)Mode, export);
-            fGenLexicon.ExchangeConfiguration(container, fGenLexicon.TriggerType, (IAttributeExchange)Type, export);
-            fGenLexicon.ExchangeConfiguration(container, fGenLexicon.TriggerSource, (IAttributeExchange)Source, export);
-            fGenLexicon.ExchangeConfiguration(container, fGenLexicon.RepeatCount, (IAttributeExchange)RepeatCount, export);
+            fGenLexicon.ExchangeConfiguration(container, fGenLexicon.TriggerMode, Mode, export);
+            fGenLexicon.ExchangeConfiguration(container, fGenLexicon.TriggerType, Type, export);
+            fGenLexicon.ExchangeConfiguration(container, fGenLexicon.TriggerSource, Source, export);
+            fGenLexicon.ExchangeConfiguration(container, fGenLexicon.RepeatCount, RepeatCount, export);
         }
 
         public void Configure(
@@ -285,7 +285,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
             {
                 {Mode, builder =>
                 {
-                    builder.AddItem(((IEnumViewModelAttributeFactory)Mode)
+                    builder.AddItem(Mode
                         .CreateEnumViewModelAttribute(
                             builder.AttributeUpdater,
                             builder.Parent,
@@ -294,7 +294,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
                 }},
                 {Type, builder =>
                 {
-                    builder.AddItem(((IEnumViewModelAttributeFactory)Type)
+                    builder.AddItem(Type
                         .CreateEnumViewModelAttribute(
                             builder.AttributeUpdater,
                             builder.Parent,
@@ -303,7 +303,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
                 }},
                 {Source, builder =>
                 {
-                    builder.AddItem(((IEnumViewModelAttributeFactory)Source)
+                    builder.AddItem(Source
                         .CreateEnumViewModelAttribute(
                             builder.AttributeUpdater,
                             builder.Parent,
@@ -312,7 +312,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
                 }},
                 {RepeatCount, builder =>
                 {
-                    builder.AddItem(((IIntegerViewModelAttributeFactory)RepeatCount)
+                    builder.AddItem(RepeatCount
                         .CreateIntegerViewModelAttribute(
                             builder.AttributeUpdater,
                             builder.Parent,

@@ -87,7 +87,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         public IViewModelAttributeActionList CollectAttributeNotificationList(Channel channel)
         {
             IViewModelAttributeActionList attributeNotificationList =
-                AttributeActionListFactory.CreateViewModelAttributeActionList(new NotifyPropertyChangedDelegate(NotifyPropertyChanged));
+                AttributeActionListFactory.CreateViewModelAttributeActionList(NotifyPropertyChanged);
 
             attributeNotificationList.Add(_instrumentViewModel.InstrumentMemento.FGenOutputMode,
                 () =>

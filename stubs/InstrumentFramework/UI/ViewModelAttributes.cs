@@ -37,14 +37,11 @@ namespace NationalInstruments.InstrumentFramework
         string CurrentValue { get; set; }
     }
 
-    // Implemented by the enum attributes the plug-in casts to make their view model attributes.
+    // Implemented by the enum and boolean attributes: the values their view model attributes offer.
     public interface IEnumViewModelAttributeFactory
     {
         IEnumerable<KeyValuePair<object, string>> ValuePairs { get; }
     }
-
-    // Implemented by the integer attributes the plug-in casts to make their view model attributes.
-    public interface IIntegerViewModelAttributeFactory { }
 
     // Implemented by the string attributes the plug-in casts to make their view model attributes.
     public interface IStringViewModelAttributeFactory { }
@@ -197,9 +194,6 @@ namespace NationalInstruments.InstrumentFramework
         public static IEnumViewModelAttribute CreateEnumViewModelAttribute(this IBooleanAttribute attribute, IInstrument attributeUpdater, object parent, string label, EnumControlType controlType)
             => new EnumViewModelAttribute(attribute, attributeUpdater, parent, label, controlType, false, null);
 
-        public static IEnumViewModelAttribute CreateEnumViewModelAttribute(this IEnumViewModelAttributeFactory attribute, IInstrument attributeUpdater, object parent, string label, EnumControlType controlType)
-            => new EnumViewModelAttribute((IAttribute)attribute, attributeUpdater, parent, label, controlType, false, null);
-
         public static IEnumViewModelAttribute CreateReadOnlyEnumViewModelAttribute<T>(this IEnumAttribute<T> attribute, IInstrument attributeUpdater, object parent, string label)
             => new EnumViewModelAttribute(attribute, attributeUpdater, parent, label, EnumControlType.ComboBox, true, null);
 
@@ -214,9 +208,6 @@ namespace NationalInstruments.InstrumentFramework
 
         public static IViewModelAttribute CreateIntegerViewModelAttribute(this IIntegerAttribute attribute, IInstrument attributeUpdater, object parent, string label)
             => new NumericViewModelAttribute<long>(attribute, attributeUpdater, parent, label, IntegerInteractionModes, false);
-
-        public static IViewModelAttribute CreateIntegerViewModelAttribute(this IIntegerViewModelAttributeFactory attribute, IInstrument attributeUpdater, object parent, string label)
-            => ((IIntegerAttribute)attribute).CreateIntegerViewModelAttribute(attributeUpdater, parent, label);
 
         public static IViewModelAttribute CreateReadOnlyIntegerViewModelAttribute(this IIntegerAttribute attribute, IInstrument attributeUpdater, object parent, string label)
             => new NumericViewModelAttribute<long>(attribute, attributeUpdater, parent, label, IntegerInteractionModes, true);
