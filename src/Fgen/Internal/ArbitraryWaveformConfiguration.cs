@@ -162,13 +162,13 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
             if (isIdle)
                 return;
 
-            var isOutputEnabled = channel.OutputEnabled.CreateBooleanViewModelAttribute(builder.AttributeUpdater, builder.Parent, Strings.Output, BooleanControlType.Button);
+            var outputEnabled = channel.OutputEnabled.CreateBooleanViewModelAttribute(builder.AttributeUpdater, builder.Parent, Strings.Output, BooleanControlType.Button);
 
             using (builder.AddRow(CustomSettingsPanelRowLayoutInformation.OutputAndGenerationStatusRowLayoutInformation))
             {
                 builder.AddCustomItem(new CustomVisualFactory(() => channelViewModel.ActiveConfigurationViewModel.FilePathViewForTierOne));
                 builder.AddCustomItem(new CustomVisualFactory(() => channelViewModel.GenerationStatus));
-                builder.AddItem(isOutputEnabled);
+                builder.AddItem(outputEnabled);
             }
 
             if (WaveformFileType.CurrentValue == Fgen.WaveformFileType.Binary)

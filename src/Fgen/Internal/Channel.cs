@@ -29,7 +29,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
 		#region Constructors
 
-		public Channel(HardwareChannelConstructorParameters<IDeviceCapabilities> parameters, IEnumAttribute<FGenOutputMode> fgenmode, int chosenSite)
+		public Channel(HardwareChannelConstructorParameters<IDeviceCapabilities> parameters, IEnumAttribute<FGenOutputMode> fgenOutputMode, int chosenSite)
 			: base(parameters)
 		{
 			_configurationForFgenOutputMode = new Dictionary<FGenOutputMode, IFunctionConfiguration> {
@@ -37,7 +37,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 				[FGenOutputMode.ArbitraryWaveform] = new ArbitraryWaveformConfiguration()
 			};
 
-			_fgenOutputMode = fgenmode;
+			_fgenOutputMode = fgenOutputMode;
 			ActiveFunction = CreateActiveFunctionAttribute();
 			Source = CreateSourceAttribute(parameters.Source, UpdateBehavior.CoerceInitialValueOrNewValue);
 			UpdateSourceAttribute();

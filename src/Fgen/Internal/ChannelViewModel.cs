@@ -105,7 +105,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
             return _listModeControlForTierOne ?? (_listModeControlForTierOne = new ListControl(_listModeControlViewModel));
         }
 
-        public ListControl CreateListModeControlForTierTierTwo(ListOperationModeStrategy operationModeStrategy)
+        public ListControl CreateListModeControlForTierTwo(ListOperationModeStrategy operationModeStrategy)
         {
             CreateListModeControlViewModel(operationModeStrategy);
             return _listModeControlForTierTwo ?? (_listModeControlForTierTwo = new ListControl(_listModeControlViewModel, true));

@@ -99,24 +99,24 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
         public void UpdateOtherChannelAliasAttributes()
         {
-            var dualMarkerChannels = Channels.Cast<Channel>().Where(channel => channel.ArbEngineMode.CurrentValue == ArbEngineMode.Dual).ToList();
-            if (!dualMarkerChannels.Any())
+            var dualEngineChannels = Channels.Cast<Channel>().Where(channel => channel.ArbEngineMode.CurrentValue == ArbEngineMode.Dual).ToList();
+            if (!dualEngineChannels.Any())
             {
                 return;
             }
 
-            var markerChannelGroups = dualMarkerChannels
+            var dualEngineChannelGroups = dualEngineChannels
                 .GroupBy(channel => channel.Source.CurrentValue.GetDeviceNameFromChannelSource());
-            foreach (var group in markerChannelGroups)
+            foreach (var group in dualEngineChannelGroups)
             {
-                var markerChannelPair = new List<Channel>();
+                var channelPair = new List<Channel>();
                 foreach (var groupItem in group)
                 {
-                    markerChannelPair.Add(groupItem);
+                    channelPair.Add(groupItem);
                 }
 
-                markerChannelPair[0].OtherChannelAlias.CurrentValue = markerChannelPair[1].Alias.CurrentValue;
-                markerChannelPair[1].OtherChannelAlias.CurrentValue = markerChannelPair[0].Alias.CurrentValue;
+                channelPair[0].OtherChannelAlias.CurrentValue = channelPair[1].Alias.CurrentValue;
+                channelPair[1].OtherChannelAlias.CurrentValue = channelPair[0].Alias.CurrentValue;
             }
         }
 
@@ -237,16 +237,16 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
             {
                 Fgen.FGenOutputMode.StandardWaveform
             };
-            var currentfGenOutputMode = Fgen.FGenOutputMode.StandardWaveform;
+            var currentFGenOutputMode = Fgen.FGenOutputMode.StandardWaveform;
             var configuredChannels = Channels.Where(channel => driverOperations.QueryChannelEnabled(channel.SourceIdInfo)).ToList();
 
             if (configuredChannels.Any() && configuredChannels.Select(channel => driverOperations.QueryOperationMode(channel.SourceIdInfo)).All(operationMode => operationMode == OperationMode.Arbitrary))
             {
                 supportedFGenOutputModes = new List<FGenOutputMode> { Fgen.FGenOutputMode.ArbitraryWaveform };
-                currentfGenOutputMode = Fgen.FGenOutputMode.ArbitraryWaveform;
+                currentFGenOutputMode = Fgen.FGenOutputMode.ArbitraryWaveform;
             }
 
-            UpdateFgenOutputModeAttribute(supportedFGenOutputModes, currentfGenOutputMode);
+            UpdateFgenOutputModeAttribute(supportedFGenOutputModes, currentFGenOutputMode);
         }
 
         private void UpdateFgenOutputModeAttribute(IEnumerable<FGenOutputMode> supportedFGenOutputModes, FGenOutputMode currentFGenOutputMode)

@@ -356,7 +356,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
                 .Select(channel =>  channel.ActiveConfiguration.OperationMode.CurrentValue)
                 .ToList();
 
-            var unsupportedOperatioModes = operationModes.Any(op => (op.IsUnsupportedOperationMode()));
+            var unsupportedOperationModes = operationModes.Any(op => (op.IsUnsupportedOperationMode()));
 
 #pragma warning disable SA1008 // Expecting operation mode: Normal or List.
             bool standardOperationMode = operationModes.Any(op => (op == OperationMode.Normal || op == OperationMode.List));
@@ -367,7 +367,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
             {
                 return new ValidationResult(Strings.DebugControlModeNotSupportedForCompositeSessionsExceptionMessage);
             }
-            else if (unsupportedOperatioModes)
+            else if (unsupportedOperationModes)
             {
                 return new ValidationResult(DebugControlModeNotSupportedExceptionMessage);
             }

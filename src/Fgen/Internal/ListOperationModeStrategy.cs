@@ -64,7 +64,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
         public void BuildTierTwoSettingsForSource(SourceIdentificationInformation sourceIdInfo, ITierTwoViewModelAttributeBuilder builder, StandardWaveformConfiguration waveformConfiguration, ChannelViewModel channelViewModel)
         {
-            builder.AddCustomItem(new CustomVisualFactory(() => channelViewModel.CreateListModeControlForTierTierTwo(this)), GridLength.Auto);
+            builder.AddCustomItem(new CustomVisualFactory(() => channelViewModel.CreateListModeControlForTierTwo(this)), GridLength.Auto);
         }
 
         public IEnumerable<IAttributeDisplayInformation> CollectAttributesForTestStandExport(StandardWaveformConfiguration waveformConfiguration, string channel)
@@ -128,12 +128,12 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
         public void ImportDataFromFile(int maximumListLength)
         {
-            var exceptionDescription = Strings.ChooseFile;
+            var dialogTitle = Strings.ChooseFile;
             Dictionary<string, string> extensions = new Dictionary<string, string>
             {
                 {Fgen.Resources.Strings.CSV, DefaultExtension}
             };
-            var filePath = DialogUtilities.BrowseForFile(exceptionDescription, DefaultDirectoryPath, extensions, DefaultExtension);
+            var filePath = DialogUtilities.BrowseForFile(dialogTitle, DefaultDirectoryPath, extensions, DefaultExtension);
             var fileName = LongPath.GetFileName(filePath);
             if (string.IsNullOrEmpty(filePath))
             {

@@ -81,7 +81,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         public StandardWaveformConfiguration()
         {
             Function = CreateFunctionAttribute();
-            OperationMode = CreatingOperatingModeAttribute();
+            OperationMode = CreateOperationModeAttribute();
             DutyCycle = CreateDutyCycleValueAttribute();
             Amplitude = CreateAmplitudeAttribute();
             Offset = CreateOffsetAttribute();
@@ -601,7 +601,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
             return AttributeFactory.CreateEnumAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Deferred, new HelpSource("Fgen.Channel.Function"), functions, Fgen.Function.Sine);
         }
 
-        private IEnumAttribute<OperationMode> CreatingOperatingModeAttribute()
+        private IEnumAttribute<OperationMode> CreateOperationModeAttribute()
         {
             return AttributeFactory.CreateEnumAttribute(AttributeAccessBehavior.MonitorModeOrInactiveInControllerModeReadOnly, UpdateBehavior.Deferred, new HelpSource("Fgen.Channel.OperationMode"), _uIStringForOperationMode, Fgen.OperationMode.Normal);
         }
@@ -674,10 +674,10 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
         private void UpdateOffsetRange(SourceIdentificationInformation sourceIdInfo, IDeviceCapabilities deviceCapabilities, double loadImpedance, double outputImpedance, TerminalConfiguration terminalConfiguration)
         {
-            double peakAmplitude = Amplitude.CurrentValue;
+            double amplitude = Amplitude.CurrentValue;
             Function function = Function.CurrentValue;
 
-            IRange range = deviceCapabilities.OffsetConstraints(sourceIdInfo, function, terminalConfiguration, peakAmplitude, loadImpedance, outputImpedance).Range;
+            IRange range = deviceCapabilities.OffsetConstraints(sourceIdInfo, function, terminalConfiguration, amplitude, loadImpedance, outputImpedance).Range;
             Offset.UpdateRange(range.Minimum, range.Maximum, Constants.OffsetUnitsConstant);
             if (Offset.Minimum == Offset.Maximum)
             {

@@ -194,13 +194,13 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
 		private IReadOnlyDictionary<IAttribute, AddViewModelAttributeDelegate> CreateViewModelAttributeDelegateForAttribute()
 		{
-			var innerSelectionMode = NumericTextBoxInteractionModes.EditText | NumericTextBoxInteractionModes.LostFocus | NumericTextBoxInteractionModes.Keypad;
+			var interactionModes = NumericTextBoxInteractionModes.EditText | NumericTextBoxInteractionModes.LostFocus | NumericTextBoxInteractionModes.Keypad;
 
 			return new Dictionary<IAttribute, AddViewModelAttributeDelegate>
 			{
-				{StartFrequency, builder => { builder.AddItem(StartFrequency.CreateDoubleViewModelAttribute(builder.AttributeUpdater, builder.Parent, Resources.Strings.StartFrequency, innerSelectionMode)); }},
-				{StopFrequency, builder => { builder.AddItem(StopFrequency.CreateDoubleViewModelAttribute(builder.AttributeUpdater, builder.Parent, Resources.Strings.StopFrequency, innerSelectionMode)); }},
-				{Duration, builder => { builder.AddItem(Duration.CreateDoubleViewModelAttribute(builder.AttributeUpdater, builder.Parent, Resources.Strings.Duration, innerSelectionMode)); }},
+				{StartFrequency, builder => { builder.AddItem(StartFrequency.CreateDoubleViewModelAttribute(builder.AttributeUpdater, builder.Parent, Resources.Strings.StartFrequency, interactionModes)); }},
+				{StopFrequency, builder => { builder.AddItem(StopFrequency.CreateDoubleViewModelAttribute(builder.AttributeUpdater, builder.Parent, Resources.Strings.StopFrequency, interactionModes)); }},
+				{Duration, builder => { builder.AddItem(Duration.CreateDoubleViewModelAttribute(builder.AttributeUpdater, builder.Parent, Resources.Strings.Duration, interactionModes)); }},
 				{Steps, builder => { builder.AddItem(Steps.CreateIntegerViewModelAttribute(builder.AttributeUpdater, builder.Parent, Resources.Strings.Steps)); }},
 				{Scale, builder => { builder.AddItem(Scale.CreateEnumViewModelAttribute(builder.AttributeUpdater, builder.Parent, Resources.Strings.Scale, EnumControlType.DropDown)); }}
 			};
@@ -216,8 +216,8 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
 		private void UpdateDurationAttribute(SourceIdentificationInformation sourceIdInfo, IDeviceCapabilities deviceCapabilities)
 		{
-			var oldFrequencyListCapabilities = deviceCapabilities.FrequencyListModeCapabilities(sourceIdInfo);
-			var stepDurationConstraints = oldFrequencyListCapabilities.StepDurationConstraints();
+			var frequencyListCapabilities = deviceCapabilities.FrequencyListModeCapabilities(sourceIdInfo);
+			var stepDurationConstraints = frequencyListCapabilities.StepDurationConstraints();
 			var stepDurationRange = stepDurationConstraints.Range;
 			var newRangeMinimum = stepDurationRange.Minimum * Steps.CurrentValue;
 			var newRangeMaximum = stepDurationRange.Maximum * Steps.CurrentValue;

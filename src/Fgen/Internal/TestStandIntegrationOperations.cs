@@ -37,12 +37,12 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
 				// Are there sessions already that preclude channel-based sessions?
 				var activeSessionsForDevice = activeSessionInformations.Where(s => s.DeviceNames.Contains(deviceName));
-				var sessionsOpenedForDevice_PreclIncomingChannelBasedSessions =
+				var activeSessionsPrecludeChannelBasedSessions =
 					(activeSessionsForDevice.Count() == 1) &&
 					(activeSessionsForDevice.First().Channels.Count() > 1);
 
 				var channels = group.Select(c => (Channel)c);
-				if (supportsChannelBasedSessions && !sessionsOpenedForDevice_PreclIncomingChannelBasedSessions)
+				if (supportsChannelBasedSessions && !activeSessionsPrecludeChannelBasedSessions)
 				{
 					// Channel-based sessions:
 					// Go through and collect the information when each channel in the memento can have its own session.

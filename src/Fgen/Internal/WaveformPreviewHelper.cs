@@ -56,15 +56,15 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         /// <param name="byteOrder">Endianness for the data in the file</param>
         public static double[] GenerateWaveformFromBytes(byte[] fileBytes, WaveformDataType dataType, ByteOrder byteOrder)
         {
-            var byteNumberInView = (int)dataType;
+            var bytesPerSample = (int)dataType;
             var scale = Math.Pow(2, 15);
 
-            var results = new double[fileBytes.Length / byteNumberInView];
+            var results = new double[fileBytes.Length / bytesPerSample];
 
-            for (var fileByteOffset = 0; fileByteOffset + byteNumberInView <= fileBytes.Length; fileByteOffset += byteNumberInView)
+            for (var fileByteOffset = 0; fileByteOffset + bytesPerSample <= fileBytes.Length; fileByteOffset += bytesPerSample)
             {
-                var subArray = new byte[byteNumberInView];
-                Array.Copy(fileBytes, fileByteOffset, subArray, 0, byteNumberInView);
+                var subArray = new byte[bytesPerSample];
+                Array.Copy(fileBytes, fileByteOffset, subArray, 0, bytesPerSample);
 
                 // Check if the waveform is in Big Endian format and reverse the byte array if it is
                 if (byteOrder == ByteOrder.BigEndian)
@@ -76,10 +76,10 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
                 switch (dataType)
                 {
                     case WaveformDataType.Double:
-                        results[fileByteOffset / byteNumberInView] = BitConverter.ToDouble(subArray, 0);
+                        results[fileByteOffset / bytesPerSample] = BitConverter.ToDouble(subArray, 0);
                         break;
                     case WaveformDataType.Short:
-                        results[fileByteOffset / byteNumberInView] = BitConverter.ToInt16(subArray, 0) / scale;
+                        results[fileByteOffset / bytesPerSample] = BitConverter.ToInt16(subArray, 0) / scale;
                         break;
                 }
             }
