@@ -7,7 +7,7 @@ using Xunit;
 
 namespace NationalInstruments.InstrumentFramework.Fgen.Tests
 {
-    /// <summary>The rules jobs 3, 5, 6 and 11 rest on: waveform file parsing, byte conversion, the sawtooth phase shift.</summary>
+    /// <summary>The rules the waveform files and previews rest on: waveform file parsing, byte conversion, the sawtooth phase shift.</summary>
     public sealed class FileParsingTests : IDisposable
     {
         private static readonly string NewLine = Environment.NewLine;

@@ -63,7 +63,6 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             memento.DebugStatus.CurrentValue = debugStatus;
         }
 
-        // Job 1.
         [Fact]
         public void HostLoadsThePlugInWithOneChannelPerDeviceSource()
         {
@@ -75,7 +74,6 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.IsType<TestStandIntegrationOperations>(instrument.TestStandIntegrationOperations);
         }
 
-        // Job 6.
         [Fact]
         public void CsvWaveformRunGivesTheDeviceSamplesGainOffsetAndSampleRate()
         {
@@ -89,7 +87,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.True(Dev(0).IsRunning);
         }
 
-        // Job 6: binary file of little-endian shorts, scaled by 2^15 (WaveformPreviewHelper.GenerateWaveformFromBytes).
+        // Binary file of little-endian shorts, scaled by 2^15 (WaveformPreviewHelper.GenerateWaveformFromBytes).
         [Fact]
         public void BinaryShortLittleEndianFileGivesTheDeviceScaledSamples()
         {
@@ -102,7 +100,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
                 (Dev(1).ArbitraryWaveform.WaveformFileType, Dev(1).ArbitraryWaveform.WaveformDataType, Dev(1).ArbitraryWaveform.ByteOrder));
         }
 
-        // Job 6: one shared engine. Both sources get the file's two columns interleaved (column 0 at even indices, as
+        // One shared engine. Both sources get the file's two columns interleaved (column 0 at even indices, as
         // GetSamplesForWaveformPreview splits them) and the first channel's file and sample rate; gain stays per channel.
         [Fact]
         public void DualEngineGivesBothSourcesTheInterleavedColumnsAndTheFirstChannelsSampleRate()
@@ -120,7 +118,6 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.Equal(Ch(0).Alias.CurrentValue, Ch(1).OtherChannelAlias.CurrentValue);
         }
 
-        // Job 7.
         [Fact]
         public void TriggersReachTheDeviceAndASoftwareTriggerStartsTheWaitingChannel()
         {
@@ -171,7 +168,6 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.Equal(new[] { GenerationStatus.Generating, GenerationStatus.Generating }, new[] { Ch(0), Ch(1) }.Select(channel => channel.GenerationStatus.CurrentValue));
         }
 
-        // Job 8.
         [Fact]
         public void OutputImpedanceCustomLoadAndFiltersReachTheDevice()
         {
@@ -195,7 +191,6 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.Equal(gain, Dev(0).ArbitraryWaveform.Gain, 9);
         }
 
-        // Job 9.
         [Fact]
         public void RunAndStopSetRunStopContentAndGenerationStatus()
         {
@@ -216,7 +211,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.False(Dev(1).IsRunning);
         }
 
-        // Job 9: Instrument.StopAllOutputs, which leaves a device that is monitored actively alone.
+        // Instrument.StopAllOutputs, which leaves a device that is monitored actively alone.
         [Theory]
         [InlineData(MonitorMode.Passive, false)]
         [InlineData(MonitorMode.Active, true)]
@@ -231,7 +226,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.Equal(outputsStayOn, Ch(0).OutputEnabled.CurrentValue);
         }
 
-        // Job 10: QueryConfiguration reads the configuration back from the device.
+        // QueryConfiguration reads the configuration back from the device.
         [Fact]
         public void PollRestoresTheAttributesFromTheDevice()
         {
@@ -249,7 +244,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.True(Ch(0).OutputEnabled.CurrentValue);
         }
 
-        // Job 10: monitor mode. A second panel on the device a program runs, switched to monitoring, shows that program's configuration.
+        // Monitor mode. A second panel on the device a program runs, switched to monitoring, shows that program's configuration.
         [Fact]
         public void MonitorModeShowsWhatTheProgramOnTheDeviceConfigured()
         {
@@ -270,7 +265,6 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.Equal(GenerationStatus.Generating, channel.GenerationStatus.CurrentValue);
         }
 
-        // Job 12.
         [Fact]
         public void ExportedConfigurationImportsIntoANewInstrumentUnchanged()
         {
@@ -292,7 +286,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.Equal((600.0, TriggerMode.Burst), (Dev(0).LoadImpedance, Dev(0).TriggerMode));
         }
 
-        // Job 13: a session per channel where the device has channel-based sessions, else one per device.
+        // A session per channel where the device has channel-based sessions, else one per device.
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -310,7 +304,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.All(sessions, session => Assert.Equal((true, "NI-FGEN", "Dev1"), (session.CanExport, session.DriverName, session.Devices.Single().Name)));
         }
 
-        // Job 13: the output mode, then each channel's attributes.
+        // The output mode, then each channel's attributes.
         [Fact]
         public void TestStandAttributesListTheOutputModeThenEachChannel()
         {
@@ -366,7 +360,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.All(sessions.Where(session => !session.CanExport), session => Assert.Equal(expectedMessage, session.ErrorMessage));
         }
 
-        // Job 14: InstrumentOperations.DebugControlSupported, reached when a debugged program controls the device and the panel runs.
+        // InstrumentOperations.DebugControlSupported, reached when a debugged program controls the device and the panel runs.
         // A program leaves one channel in arbitrary-waveform generation and one in a standard waveform (standard output mode).
         [Theory]
         [InlineData(OperationMode.Arbitrary, OperationMode.Normal, true)]
@@ -387,7 +381,6 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.False(Dev(0).HasSession || Dev(1).HasSession);
         }
 
-        // Job 15.
         [Theory]
         [InlineData(MonitorMode.Passive, true)]
         [InlineData(MonitorMode.Active, false)]

@@ -13,7 +13,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
 {
     public class RegistrationTests
     {
-        // Job 17: the host finds the plug-in's parts through their MEF exports, as InstrumentStudio's catalog does
+        // The host finds the plug-in's parts through their MEF exports, as InstrumentStudio's catalog does
         // (types that derive from WPF classes don't load on Linux and are left out of the catalog).
         [Fact]
         public void HostFindsTheInstrumentFactorySoftFrontPanelDocumentTypesAndEnvoyFactories()

@@ -8,7 +8,7 @@ using ScaleKind = NationalInstruments.InstrumentFramework.Axis.ScaleKind;
 
 namespace NationalInstruments.InstrumentFramework.Fgen.Tests
 {
-    /// <summary>Jobs 2-5 (standard waveform, user-defined waveform, sweep, list) and 11 (preview).</summary>
+    /// <summary>Standard, user-defined, sweep and list waveforms, and the waveform preview.</summary>
     public sealed class WaveformTests : IDisposable
     {
         private const int Points = 1000;
@@ -37,7 +37,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             normal.Configure(_source, _device.Driver, _device.Capabilities, _configuration);
         }
 
-        // Job 2. Enters at NormalOperationModeStrategy.Configure: StandardWaveformConfiguration.Configure stops at the WPF function icons here.
+        // Enters at NormalOperationModeStrategy.Configure: StandardWaveformConfiguration.Configure stops at the WPF function icons here.
         [Fact]
         public void SquareWaveReachesTheDevice()
         {
@@ -65,7 +65,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.Equal(sentDutyCycle, State.StandardWaveform.DutyCycle, 6);
         }
 
-        // Job 3. The file is read as StandardWaveformConfiguration.UpdateAttributes reads it (FileParsingHelper with the device's
+        // The file is read as StandardWaveformConfiguration.UpdateAttributes reads it (FileParsingHelper with the device's
         // output buffer range), then enters at NormalOperationModeStrategy.Configure (Configure itself is WPF-bound here).
         [Fact]
         public void UserDefinedSamplesFromCsvReachTheDevice()
@@ -99,7 +99,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.Equal(FileErrorType.InvalidContents, error.FileErrorType);
         }
 
-        // Job 4. Enters at SweepOperationModeStrategy.Configure (WPF-bound above it).
+        // Enters at SweepOperationModeStrategy.Configure (WPF-bound above it).
         [Theory]
         [InlineData(ScaleKind.Linear, new[] { 1e3, 334e3, 667e3, 1e6 })]
         [InlineData(ScaleKind.Logarithmic, new[] { 1e3, 1e4, 1e5, 1e6 })]
@@ -136,7 +136,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.All(list.DurationValues, duration => Assert.Equal(20.0, duration, 9)); // the longest step
         }
 
-        // Job 5. The lists come from the file the dialog answers (the dialog itself is UI), then enter at
+        // The lists come from the file the dialog answers (the dialog itself is UI), then enter at
         // ListOperationModeStrategy.Configure (WPF-bound above it).
         [Fact]
         public void ListFromAFileReachesTheDevice()
@@ -177,7 +177,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Assert.Equal(new[] { 20.0, 1e-6 }, State.FrequencyList.DurationValues);  // 100 sample periods .. 20 s
         }
 
-        // Job 11. StandardWaveformConfiguration.GenerateWaveformPreview -> operation mode strategy -> function strategy.
+        // StandardWaveformConfiguration.GenerateWaveformPreview -> operation mode strategy -> function strategy.
         [Fact]
         public void SinePreviewPeaksAtAmplitudeAroundOffset()
         {
