@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;
-using NationalInstruments.InstrumentFramework.AALCSharpWrapper;
 
 namespace NationalInstruments.InstrumentFramework.AALCSharpWrapper
 {

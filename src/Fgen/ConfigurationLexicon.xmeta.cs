@@ -1,5 +1,4 @@
 using Newtonsoft.Json.Linq;
-using System;
 
 namespace NationalInstruments.InstrumentFramework.Fgen
 {

@@ -1,5 +1,3 @@
-using System;
-
 namespace NationalInstruments.Internal
 {
 	internal class NIAssemblyInfo

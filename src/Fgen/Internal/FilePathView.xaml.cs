@@ -1,4 +1,3 @@
-using System.Windows.Controls;
 using NationalInstruments.InstrumentFramework.Controls;
 
 namespace NationalInstruments.InstrumentFramework.Fgen.Internal

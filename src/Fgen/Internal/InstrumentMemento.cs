@@ -2,7 +2,6 @@ using Newtonsoft.Json.Linq;
 using NationalInstruments.Core;
 using NationalInstruments.InstrumentFramework.Converters;
 using NationalInstruments.InstrumentFramework.Debug;
-using NationalInstruments.InstrumentFramework.Fgen.Resources;
 using NationalInstruments.InstrumentFramework.Resources;
 using System.Collections.Generic;
 using System.Linq;

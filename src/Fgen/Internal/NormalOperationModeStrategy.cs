@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-using NationalInstruments.InstrumentFramework.Fgen.Internal;
 using NationalInstruments.InstrumentFramework.Fgen.Resources;
 using NationalInstruments.InstrumentFramework.Plugins.Attributes;
 using NationalInstruments.InstrumentFramework.Plugins.Attributes.ViewModels;

@@ -14,7 +14,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Windows;
 
 namespace NationalInstruments.InstrumentFramework.Fgen.Internal
