@@ -597,7 +597,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
         {
             Dictionary<Function, string> functions = Enum.GetValues(typeof(Function)).Cast<Function>().ToDictionary(function => function, _ => string.Empty);
 
-            return AttributeFactory.CreateEnumAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Deferred, new HelpSource("Fgen.Channel.Function"), functions, Fgen.Function.Sine);
+            return AttributeFactory.CreateEnumAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Deferred, new HelpSource("Fgen.Channel.Function"), functions, InstrumentMemento.DefaultChannelFunctionType);
         }
 
         private IEnumAttribute<OperationMode> CreateOperationModeAttribute()
@@ -629,7 +629,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 
         private IDoubleAttribute CreatePhaseAttribute()
         {
-            return AttributeFactory.CreateDoubleAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Deferred, new HelpSource("Fgen.Channel.Phase"), Constants.PhaseUnitsConstant, -180.0, 180.0, 0.0);
+            return AttributeFactory.CreateDoubleAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Deferred, new HelpSource("Fgen.Channel.Phase"), Constants.PhaseUnitsConstant, -HalfCycleDegrees, HalfCycleDegrees, 0.0);
         }
 
         private IIntegerAttribute CreateOutputBufferSizeAttribute()
