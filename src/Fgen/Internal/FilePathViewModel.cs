@@ -28,7 +28,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
             FilePathViewModelAttribute = ((IStringViewModelAttributeFactory) fileToLoadFullPath).CreateStringViewModelAttribute(this.instrumentViewModel.Instrument);
             this.supportedFileExtensions = supportedFileExtensions;
             filePath = fileToLoadFullPath;
-            LoadFileCommand = new RelayCommand(parameter => LoadFileCommandHandler(parameter));
+            LoadFileCommand = new RelayCommand(LoadFileCommandHandler);
             RegisterAttributeActionLists();
         }
 

@@ -58,17 +58,17 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 			StandardWaveformConfiguration waveformConfiguration,
 			ChannelViewModel channelViewModel)
 		{
-			IEnumerable<IEnumerable<IAttribute>> rowToAttributesForRow = new List<List<IAttribute>>
+			IEnumerable<IEnumerable<IAttribute>> attributeRows = new List<List<IAttribute>>
 			{
 				new List<IAttribute> { StartFrequency, StopFrequency },
 				new List<IAttribute> { Steps, Duration }
 			};
 
-			foreach (var rowToAttribute in rowToAttributesForRow)
+			foreach (var attributeRow in attributeRows)
 			{
 				using (builder.AddRow())
 				{
-					foreach (var attribute in rowToAttribute)
+					foreach (var attribute in attributeRow)
 					{
 						_addViewModelAttributeDelegateForAttribute[attribute](builder);
 					}
