@@ -236,12 +236,14 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Tests
             Ch(0).TriggerConfiguration.Mode.CurrentValue = TriggerMode.Continuous;
             ((TriggerConfiguration)Ch(0).TriggerConfiguration).RepeatCount.CurrentValue = 7;
             Ch(0).OutputEnabled.CurrentValue = false;
+            Ch(0).LoadImpedanceMode.CurrentValue = LoadImpedanceMode.Open;
 
             _instrument.Poll();
 
             Assert.Equal((2.0, 2e6), (Arb(0).Gain.CurrentValue, Arb(0).SampleRate.CurrentValue));
             Assert.Equal((TriggerMode.Burst, 3L), (Ch(0).TriggerConfiguration.Mode.CurrentValue, ((TriggerConfiguration)Ch(0).TriggerConfiguration).RepeatCount.CurrentValue));
             Assert.True(Ch(0).OutputEnabled.CurrentValue);
+            Assert.Equal(LoadImpedanceMode.SameAsOutput, Ch(0).LoadImpedanceMode.CurrentValue);
         }
 
         // Monitor mode. A second panel on the device a program runs, switched to monitoring, shows that program's configuration.

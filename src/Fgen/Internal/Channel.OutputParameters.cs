@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 {
 	internal sealed partial class Channel
@@ -16,6 +18,13 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
 				{
 					if (LoadImpedance == loadImpedance)
 						return;
+
+					var matchingModes = DeviceCapabilities.ValueForLoadImpedanceMode(SourceIdInfo).Where(modeValue => modeValue.Value == loadImpedance).ToList();
+					if (matchingModes.Any())
+					{
+						LoadImpedanceMode.CurrentValue = matchingModes.First().Key;
+						return;
+					}
 
 					LoadImpedanceMode.CurrentValue = NationalInstruments.InstrumentFramework.Fgen.LoadImpedanceMode.Custom;
 					CustomLoadImpedance.CurrentValue = loadImpedance;

@@ -162,7 +162,7 @@ namespace NationalInstruments.InstrumentFramework.Fgen.Internal
                         channel.GenerationStatus.CurrentValue = generationStatus;
                     }
 
-                    instrumentMemento.RunStopContent.CurrentValue = (anyChannelIsGenerating) ? RunStopContent.Run : RunStopContent.Stop;
+                    instrumentMemento.RunStopContent.CurrentValue = (anyChannelIsGenerating) ? RunStopContent.Stop : RunStopContent.Run;
                 }
                 else
                 {
